@@ -1,0 +1,11 @@
+namespace GuitarFretboard.Models
+{
+    /// <summary>
+    /// Pairs a base interval with a second interval measured against it.
+    /// </summary>
+    class RelativeIntervals
+    {
+        public IntervalOffset BaseInterval { get; set; }
+        public IntervalOffset RelativeInterval { get; set; }
+    }
+}

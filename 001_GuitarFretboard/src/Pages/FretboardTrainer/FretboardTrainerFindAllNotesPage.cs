@@ -1,0 +1,13 @@
+namespace GuitarFretboard.Pages.FretboardTrainer
+{
+    /// <summary>
+    /// No overrides, so any change to the base page changes this exercise too.
+    /// </summary>
+    class FretboardTrainerFindAllNotesPage : FretboardTrainerBasePage
+    {
+        public FretboardTrainerFindAllNotesPage()
+        {
+        }
+
+    }
+}

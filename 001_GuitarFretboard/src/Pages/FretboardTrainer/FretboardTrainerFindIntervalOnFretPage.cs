@@ -1,0 +1,12 @@
+namespace GuitarFretboard.Pages.FretboardTrainer
+{
+    /// <summary>
+    /// No access modifier makes this internal, visible only inside this assembly.
+    /// </summary>
+    class FretboardTrainerFindIntervalOnFretPage : FretboardTrainerBasePage
+    {
+        public FretboardTrainerFindIntervalOnFretPage() : base()
+        {
+        }
+    }
+}

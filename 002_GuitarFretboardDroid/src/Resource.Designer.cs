@@ -1,0 +1,13 @@
+using System.CodeDom.Compiler;
+
+namespace GuitarFretboard.Droid
+{
+	[GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.1.111")]
+	public partial class Resource
+	{
+		static Resource()
+		{
+			global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+		}
+	}
+}
