@@ -27,11 +27,11 @@ namespace GuitarFretboard
             switch (settingsService.Theme)
             {
                 case Theme.Light:
-                    Resources.MergedDictionaries.Add(new AppThemeLight());
+                    Resources.MergedDictionaries.Add(new Resources.Styles.AppThemeLight());
                     break;
 
                 case Theme.Dark:
-                    Resources.MergedDictionaries.Add(new AppThemeDark());
+                    Resources.MergedDictionaries.Add(new Resources.Styles.AppThemeDark());
                     break;
             }
 
@@ -40,6 +40,11 @@ namespace GuitarFretboard
 
         private void InitializeSafeAreaPadding()
         {
+            _horizontalSafePadding = Math.Max(_safeAreaService.Left, _safeAreaService.Right);
+            _topPadding = _safeAreaService.Top;
+
+            Resources["SafeAreaMargin"] = new Thickness(_horizontalSafePadding, _topPadding, _horizontalSafePadding, _safeAreaService.Bottom);
+            Resources["SafeAreaLeftPadding"] = new Thickness(_safeAreaService.Left, 0, 0, 0);
         }
     }
 }

@@ -11,6 +11,7 @@ using GuitarFretboard.Pages.EarTrainer;
 using GuitarFretboard.Pages.FretboardTrainer;
 using GuitarFretboard.Pages.MelodyTrainer;
 using GuitarFretboard.Pages.Popups;
+using GuitarFretboard.Platforms.Android.Helpers;
 using GuitarFretboard.Platforms.Android.Services;
 using GuitarFretboard.Services;
 using GuitarFretboard.Services.Timer;
@@ -277,6 +278,17 @@ public static class MauiProgram
     
     private static MauiAppBuilder InitializeSound(this MauiAppBuilder builder)
     {
+        builder.ConfigureLifecycleEvents(events => {
+#if ANDROID
+            events.AddAndroid(android => android.OnCreate((activity, _) => {
+                if (activity is MainActivity) {
+                    // The hardware volume keys change the music stream the samples play on.
+                    activity.VolumeControlStream = Android.Media.Stream.Music;
+                    _ = AudioService.Instance;
+                }
+            }));
+#endif
+        });
         return builder;
     }
 
@@ -312,6 +324,7 @@ public static class MauiProgram
     
     private static MauiAppBuilder RemoveLoggingForFFImageLoading(this MauiAppBuilder builder)
     {
+	    builder.Services.AddSingleton<FFImageLoading.Helpers.IMiniLogger, MiniLoggerThatDoesNothing>();
 	    return builder;
     }
 

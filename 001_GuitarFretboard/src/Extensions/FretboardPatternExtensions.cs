@@ -1,5 +1,6 @@
 using GuitarFretboard.Models;
 using GuitarFretboard.Models.Database;
+using FretboardPattern = GuitarFretboard.Models.Database.FretboardPattern;
 
 namespace GuitarFretboard.Extensions;
 

@@ -9,7 +9,7 @@ namespace GuitarFretboard.Extensions
         /// Parses the serialized note list and reverses it, so StringNotes comes out in the
         /// opposite order to the input string.
         /// </summary>
-        public static Tuning ToTuning(this string str, string name, string systemName, Instrument instrument, bool isPro = false)
+        public static Tuning ToTuning(this string str, string name, string systemName, Instrument instrument = Instrument.Guitar, bool isPro = false)
         {
             var list = NoteWithEnharmonicAndOctaveExtensions.DeserializeNotesWithEnharmonicsAndOctave(str);
             list.Reverse();

@@ -4,16 +4,6 @@ using GuitarFretboard.Models;
 
 namespace GuitarFretboard.Services
 {
-    public interface IMelodyGenerationService
-    {
-        List<NoteOffsetWithOctave> Generate(
-            IEnumerable<IntervalOffset> intervals,
-            IEnumerable<ScaleInfoWithRoot> chords,
-            int numberOfBars,
-            int maxNumberOfNotes,
-            MelodyGenerationService.Options options);
-    }
-
     internal class MelodyGenerationService : IMelodyGenerationService
     {
         public class Options

@@ -5,6 +5,9 @@ using GuitarFretboard.Models.Database;
 using ScaleCategory = GuitarFretboard.Models.ScaleCategory;
 using DbScaleCategory = GuitarFretboard.Models.Database.ScaleCategory;
 using FavoriteScale = GuitarFretboard.Models.Database.FavoriteScale;
+using Scale = GuitarFretboard.Models.Database.Scale;
+using FretboardPatternGroup = GuitarFretboard.Models.Database.FretboardPatternGroup;
+using FretboardPattern = GuitarFretboard.Models.Database.FretboardPattern;
 
 namespace GuitarFretboard.Services
 {

@@ -8,7 +8,7 @@ namespace GuitarFretboard.Services;
 /// on every read, so each caller gets its own copies. Changing a returned Tuning or ScalePalette
 /// does not change what the next read returns, and two reads never return the same instances.
 /// </summary>
-internal class SeedDataService : ISeedDataService
+internal partial class SeedDataService : ISeedDataService
 {
     /// <summary>
     /// Each tuning is a space-separated list of note names with an octave number, such as "E2" or
@@ -17,7 +17,7 @@ internal class SeedDataService : ISeedDataService
     /// the display. The number of tokens sets the string count: four for bass and ukulele, six for
     /// guitar, seven for 7-string, and nine to fourteen in the extended-range group. Sharps are
     /// always written with '#' and never as flats; "E Flat tuning", for example, is spelled D#2 G#2
-    /// C#3 F#3 A#3 D#4. Entries with isHidden: true are marked hidden. The others within a group
+    /// C#3 F#3 A#3 D#4. Entries with isPro: true are Pro tunings. The others within a group
     /// are the ones left unmarked. The group order here, and the tuning order within each group, is
     /// the order the entries are produced in.
     /// </summary>
@@ -66,13 +66,13 @@ internal class SeedDataService : ISeedDataService
                         .ToTuning("Standard","STANDARD UKULELE 4 STRINGS"),
                     "A4 D4 F#4 B4"
                         .ToTuning("D Standard","UKULELE D STANDARD",
-                            isHidden: true),
+                            isPro: true),
                     "G3 C4 E4 A4"
                         .ToTuning("TENOR C","UKULELE Tenor C",
-                            isHidden: true),
+                            isPro: true),
                     "G3 C4 E4 G4"
                         .ToTuning("OPEN C","UKULELE Open C",
-                            isHidden: true),
+                            isPro: true),
                 }
             },
             new TuningCategory
@@ -84,64 +84,64 @@ internal class SeedDataService : ISeedDataService
                 {
                     "E2 A2 C#3 E3 A3 E4"
                         .ToTuning("Open A","OPEN A",
-                            isHidden: true),
+                            isPro: true),
                     "E2 A2 C#3 E3 A3 C#4"
                         .ToTuning("Open A Alt","OPEN A ALT",
-                            isHidden: true),
+                            isPro: true),
                     "E2 A2 E3 A3 C#4 E4"
                         .ToTuning("Open A Slide","OPEN A SLIDE",
-                            isHidden: true),
+                            isPro: true),
                     "B1 F#2 B2 F#3 B3 D#4"
                         .ToTuning("Open B","OPEN B",
-                            isHidden: true),
+                            isPro: true),
                     "F#2 B2 D#3 F#3 B3 D#4"
                         .ToTuning("Open B Alt","OPEN B Alt",
-                            isHidden: true),
+                            isPro: true),
                     "C2 G2 C3 G3 C4 E4"
                         .ToTuning("Open C","OPEN C",
-                            isHidden: true),
+                            isPro: true),
                     "D2 A2 D3 F#3 A3 D4"
                         .ToTuning("Open D","OPEN D",
-                            isHidden: true),
+                            isPro: true),
                     "E2 B2 E3 G#3 B3 E4"
                         .ToTuning("Open E","OPEN E",
-                            isHidden: true),
+                            isPro: true),
                     "F2 A2 C3 F3 C4 F4"
                         .ToTuning("Open F","OPEN F",
-                            isHidden: true),
+                            isPro: true),
                     "C2 F2 C3 F3 A3 F4"
                         .ToTuning("Open F Alt","OPEN F ALT",
-                            isHidden: true),
+                            isPro: true),
                     "D2 G2 D3 G3 B3 D4"
                         .ToTuning("Open G","OPEN G",
-                            isHidden: true),
+                            isPro: true),
                     "G2 B2 D3 G3 B3 D4"
                         .ToTuning("Open G","OPEN G Alt",
-                            isHidden: true),
+                            isPro: true),
                     "E2 A2 E3 A3 C4 E4"
                         .ToTuning("Cross-note A","CROSS-NOTE A",
-                            isHidden: true),
+                            isPro: true),
                     "E2 A2 C3 E3 A3 E4"
                         .ToTuning("Cross-note A Alt","CROSS-NOTE A Alt",
-                            isHidden: true),
+                            isPro: true),
                     "C2 G2 C3 G3 C4 D#4"
                         .ToTuning("Cross-note C","CROSS-NOTE C",
-                            isHidden: true),
+                            isPro: true),
                     "D2 A2 D3 F3 A3 D4"
                         .ToTuning("Cross-note D","CROSS-NOTE D",
-                            isHidden: true),
+                            isPro: true),
                     "E2 B2 E3 G3 B3 E4"
                         .ToTuning("Cross-note E","CROSS-NOTE E",
-                            isHidden: true),
+                            isPro: true),
                     "F2 C2 F3 G#3 C4 F4"
                         .ToTuning("Cross-note F","CROSS-NOTE F",
-                            isHidden: true),
+                            isPro: true),
                     "F2 G#2 C3 F3 C4 F4"
                         .ToTuning("Cross-note F Alt","CROSS-NOTE F Alt",
-                            isHidden: true),
+                            isPro: true),
                     "D2 G2 D3 G3 A#3 D4"
                         .ToTuning("Cross-note G","CROSS-NOTE G",
-                            isHidden: true),
+                            isPro: true),
                 }
             },
             new TuningCategory
@@ -161,16 +161,16 @@ internal class SeedDataService : ISeedDataService
                         .ToTuning("1 1/2 down","1 1/2 DOWN"),
                     "C2 F2 A#2 D#3 G3 C4"
                         .ToTuning("C Standard","C STANDARD",
-                            isHidden: true),
+                            isPro: true),
                     "C2 A2 C3 G3 C4 E4"
                         .ToTuning("C6 modal","C6 MODAL",
-                            isHidden: true),
+                            isPro: true),
                     "D2 A2 D3 G3 A3 D4"
                         .ToTuning("DADGAD","DADGAD",
-                            isHidden: true),
+                            isPro: true),
                     "D2 A2 D3 D3 A3 D4"
                         .ToTuning("DADDAD","DADDAD",
-                            isHidden: true),
+                            isPro: true),
                 }
             },
             new TuningCategory
@@ -186,22 +186,22 @@ internal class SeedDataService : ISeedDataService
                         .ToTuning("Double Drop D","DOUBLE DROP D"),
                     "C2 G2 C3 F3 A3 D4"
                         .ToTuning("Drop C","DROP C",
-                            isHidden: true),
+                            isPro: true),
                     "B1 F#2 B2 E3 G#3 C#4"
                         .ToTuning("Drop B","DROP B",
-                            isHidden: true),
+                            isPro: true),
                     "A1 E2 A2 D3 F#3 B3"
                         .ToTuning("Drop A","DROP A",
-                            isHidden: true),
+                            isPro: true),
                     "G1 D2 G2 C3 E3 A3"
                         .ToTuning("Drop G","DROP G",
-                            isHidden: true),
+                            isPro: true),
                     "F1 C2 F2 A#2 D3 G3"
                         .ToTuning("Drop F","DROP F",
-                            isHidden: true),
+                            isPro: true),
                     "E1 B1 E2 A2 C#3 F#3"
                         .ToTuning("Drop E","DROP E",
-                            isHidden: true),
+                            isPro: true),
                 }
             },
             new TuningCategory
@@ -217,19 +217,19 @@ internal class SeedDataService : ISeedDataService
                         .ToTuning("B Flat tuning","B FLAT 7 STRING"),
                     "A1 D2 G2 C3 F3 A3 D4"
                         .ToTuning("A Standard","A STANDARD 7 STRING",
-                            isHidden: true),
+                            isPro: true),
                     "A1 E2 A2 D3 G3 B3 E4"
                         .ToTuning("Drop A","DROP A 7 STRING",
-                            isHidden: true),
+                            isPro: true),
                     "G1 C2 F2 A#3 D#3 G3 C4"
                         .ToTuning("G Standard","G STANDARD 7 STRING",
-                            isHidden: true),
+                            isPro: true),
                     "G1 D2 G2 C3 F3 A3 D4"
                         .ToTuning("Drop G","DROP G 7 STRING",
-                            isHidden: true),
+                            isPro: true),
                     "C2 E2 A2 D3 G3 B3 E4"
                         .ToTuning("Standard Choro","STANDARD CHORO",
-                            isHidden: true),
+                            isPro: true),
                 }
             },
             new TuningCategory
@@ -241,18 +241,18 @@ internal class SeedDataService : ISeedDataService
                 {
                     "C2 D#2 F#3 A3 C4 D#4"
                         .ToTuning("Minor thirds","MINOR THIRDS",
-                            isHidden: true),
+                            isPro: true),
                     "E2 G#2 C3 E3 G#3 C4"
                         .ToTuning("Major thirds","MAJOR THIRDS",
-                            isHidden: true),
+                            isPro: true),
                     "E2 A2 D3 G3 C4 F4"
                         .ToTuning("Fourths","FOURTHS"),
                     "C2 F#2 C3 F#3 C4 F#4"
                         .ToTuning("Augmented fourths","AUGMENTED FOURTHS",
-                            isHidden: true),
+                            isPro: true),
                     "C2 G2 D3 A3 E4 B4"
                         .ToTuning("Fifths","FIFTHS",
-                            isHidden: true),
+                            isPro: true),
                 }
             },
             new TuningCategory

@@ -1,7 +1,5 @@
 using GuitarFretboard.Extensions;
 using GuitarFretboard.Models;
-using GuitarFretboard.Services.Purchases;
-using GuitarFretboard.Services.UserStorage;
 
 namespace GuitarFretboard.Services;
 

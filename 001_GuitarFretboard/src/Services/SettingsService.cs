@@ -269,7 +269,7 @@ namespace GuitarFretboard.Services
 
         #region ISettingsService implementation
 
-        public Theme Theme { get => (Theme)Preferences.Get(Themekey, (int)Theme.System); set => Preferences.Set(Themekey, (int)value); }
+        public Theme Theme { get => (Theme)Preferences.Get(Themekey, (int)Theme.Light); set => Preferences.Set(Themekey, (int)value); }
 
         public NoteWithEnharmonic Key
         {
@@ -305,7 +305,7 @@ namespace GuitarFretboard.Services
 
         public int NumberOfFrets { get => Preferences.Get(NumberOfFretsKey, 24); set => Preferences.Set(NumberOfFretsKey, value); }
 
-        public NoteMarkerType NoteMarkerType { get => (NoteMarkerType)Preferences.Get(NoteMarkerTypeKey, (int)NoteMarkerType.Sharp); set => Preferences.Set(NoteMarkerTypeKey, (int)value); }
+        public NoteMarkerType NoteMarkerType { get => (NoteMarkerType)Preferences.Get(NoteMarkerTypeKey, (int)NoteMarkerType.Note); set => Preferences.Set(NoteMarkerTypeKey, (int)value); }
 
         public bool IsGhostNotesVisible { get => Preferences.Get(IsGhostNotesVisibleKey, false); set => Preferences.Set(IsGhostNotesVisibleKey, value); }
 
@@ -321,7 +321,7 @@ namespace GuitarFretboard.Services
 
         public int HighlightedChordId { get => Preferences.Get(HighlightedChordIdKey, 0); set => Preferences.Set(HighlightedChordIdKey, value); }
 
-        public IntervalOffset HighlightedChordStatingParentInterval { get => (IntervalOffset)Preferences.Get(HighlightedChordRootIntervalKey, (int)IntervalOffset.Rt); set => Preferences.Set(HighlightedChordRootIntervalKey, (int)value); }
+        public IntervalOffset HighlightedChordStatingParentInterval { get => (IntervalOffset)Preferences.Get(HighlightedChordRootIntervalKey, (int)IntervalOffset.Unison); set => Preferences.Set(HighlightedChordRootIntervalKey, (int)value); }
 
         public IEnumerable<IntervalOffset> HighlightedIntervals
         {
@@ -397,7 +397,7 @@ namespace GuitarFretboard.Services
 
         public bool IsPro { get => Preferences.Get(IsProKey, false); set => Preferences.Set(IsProKey, value); }
 
-        public ProType ProType { get => (ProType)Preferences.Get(ProTypeKey, (int)ProType.None); set => Preferences.Set(ProTypeKey, (int)value); }
+        public ProType ProType { get => (ProType)Preferences.Get(ProTypeKey, (int)ProType.Forever); set => Preferences.Set(ProTypeKey, (int)value); }
 
         public DateTime NextIsProCheckDate { get => Preferences.Get(NextIsProCheckDateKey, DateTime.MinValue); set => Preferences.Set(NextIsProCheckDateKey, value); }
 
@@ -427,7 +427,7 @@ namespace GuitarFretboard.Services
 
         public MarkerBadgeHorizontalPosition ChordHighlightBadgeHorizontalPosition
         {
-            get => (MarkerBadgeHorizontalPosition)Preferences.Get(ChordHighlightBadgeHorizontalPositionKey, (int)MarkerBadgeHorizontalPosition.Center);
+            get => (MarkerBadgeHorizontalPosition)Preferences.Get(ChordHighlightBadgeHorizontalPositionKey, (int)MarkerBadgeHorizontalPosition.Right);
             set => Preferences.Set(ChordHighlightBadgeHorizontalPositionKey, (int)value);
         }
 
@@ -536,7 +536,7 @@ namespace GuitarFretboard.Services
 
         public FocusSelectionTool FocusSelectionTool
         {
-            get => (FocusSelectionTool)Preferences.Get(FocusSelectionToolKey, (int)FocusSelectionTool.Scale);
+            get => (FocusSelectionTool)Preferences.Get(FocusSelectionToolKey, (int)FocusSelectionTool.Note);
             set => Preferences.Set(FocusSelectionToolKey, (int)value);
         }
 
@@ -544,7 +544,7 @@ namespace GuitarFretboard.Services
 
         public int SnapshotHeightResolution { get => Preferences.Get(SnapshotHeightResolutionKey, 512); set => Preferences.Set(SnapshotHeightResolutionKey, value); }
 
-        public FretboardSnapshotType SnapshotType { get => (FretboardSnapshotType)Preferences.Get(SnapshotTypeKey, (int)FretboardSnapshotType.HorizontalFullRange); set => Preferences.Set(SnapshotTypeKey, (int)value); }
+        public FretboardSnapshotType SnapshotType { get => (FretboardSnapshotType)Preferences.Get(SnapshotTypeKey, (int)FretboardSnapshotType.Whole); set => Preferences.Set(SnapshotTypeKey, (int)value); }
 
         public int SnapshotFromFret { get => Preferences.Get(SnapshotFromFretKey, 0); set => Preferences.Set(SnapshotFromFretKey, value); }
 
@@ -586,7 +586,7 @@ namespace GuitarFretboard.Services
 
         public TrainerGameType SelectedTrainerGameType
         {
-            get => (TrainerGameType)Preferences.Get(SelectedTrainerGameTypeKey, (int)TrainerGameType.FindTheNote);
+            get => (TrainerGameType)Preferences.Get(SelectedTrainerGameTypeKey, (int)TrainerGameType.FindNote);
             set => Preferences.Set(SelectedTrainerGameTypeKey, (int)value);
         }
 
@@ -764,19 +764,19 @@ namespace GuitarFretboard.Services
 
         public bool IsIntervalDescendingFromRoot { get => Preferences.Get(IsIntervalDescendingFromRootKey, false); set => Preferences.Set(IsIntervalDescendingFromRootKey, value); }
 
-        public NotesType NotesType { get => (NotesType)Preferences.Get(NotesTypeKey, (int)NotesType.Generalized); set => Preferences.Set(NotesTypeKey, (int)value); }
+        public NotesType NotesType { get => (NotesType)Preferences.Get(NotesTypeKey, (int)NotesType.English); set => Preferences.Set(NotesTypeKey, (int)value); }
 
-        public IntervalsType IntervalsType { get => (IntervalsType)Preferences.Get(IntervalsTypeKey, (int)IntervalsType.Generalized); set => Preferences.Set(IntervalsTypeKey, (int)value); }
+        public IntervalsType IntervalsType { get => (IntervalsType)Preferences.Get(IntervalsTypeKey, (int)IntervalsType.Numbers); set => Preferences.Set(IntervalsTypeKey, (int)value); }
 
         public float MarkerSizeScale { get => Preferences.Get(MarkerSizeScaleKey, 1f); set => Preferences.Set(MarkerSizeScaleKey, value); }
 
-        public InlaysType InlaysType { get => (InlaysType)Preferences.Get(InlaysTypeKey, (int)InlaysType.SofyaOniDots); set => Preferences.Set(InlaysTypeKey, (int)value); }
+        public InlaysType InlaysType { get => (InlaysType)Preferences.Get(InlaysTypeKey, (int)InlaysType.Dots); set => Preferences.Set(InlaysTypeKey, (int)value); }
 
         public float FretInlayRadius { get => Preferences.Get(FretInlayRadiusKey, 10f); set => Preferences.Set(FretInlayRadiusKey, value); }
 
         public bool IsAllStringsSameGauge { get => Preferences.Get(IsAllStringsSameGaugeKey, false); set => Preferences.Set(IsAllStringsSameGaugeKey, value); }
 
-        public FocusKeyChangeAction FocusKeyChangeAction { get => (FocusKeyChangeAction)Preferences.Get(FocusKeyChangeActionKey, (int)FocusKeyChangeAction.Rotate); set => Preferences.Set(FocusKeyChangeActionKey, (int)value); }
+        public FocusKeyChangeAction FocusKeyChangeAction { get => (FocusKeyChangeAction)Preferences.Get(FocusKeyChangeActionKey, (int)FocusKeyChangeAction.None); set => Preferences.Set(FocusKeyChangeActionKey, (int)value); }
 
         public int EditFretboardPalettePreviewNumberOfStrings { get => Preferences.Get(EditFretboardPalettePreviewNumberOfStringsKey, 6); set => Preferences.Set(EditFretboardPalettePreviewNumberOfStringsKey, value); }
 
@@ -1014,9 +1014,9 @@ namespace GuitarFretboard.Services
 
         public int MetronomeBpm { get => Preferences.Get(MetronomeBpmKey, 60); set => Preferences.Set(MetronomeBpmKey, value); }
 
-        public MetronomeBeepSoundType MetronomeBeepSoundType { get => (MetronomeBeepSoundType)Preferences.Get(MetronomeBeepSoundTypeKey, (int)MetronomeBeepSoundType.Marimba); set => Preferences.Set(MetronomeBeepSoundTypeKey, (int)value); }
+        public MetronomeBeepSoundType MetronomeBeepSoundType { get => (MetronomeBeepSoundType)Preferences.Get(MetronomeBeepSoundTypeKey, (int)MetronomeBeepSoundType.LogicProMarimba); set => Preferences.Set(MetronomeBeepSoundTypeKey, (int)value); }
 
-        public MetronomeBeatSubdivisionType MetronomeBeatSubdivisionType { get => (MetronomeBeatSubdivisionType)Preferences.Get(MetronomeBeatSubdivisionTypeKey, (int)MetronomeBeatSubdivisionType.Quarters); set => Preferences.Set(MetronomeBeatSubdivisionTypeKey, (int)value); }
+        public MetronomeBeatSubdivisionType MetronomeBeatSubdivisionType { get => (MetronomeBeatSubdivisionType)Preferences.Get(MetronomeBeatSubdivisionTypeKey, (int)MetronomeBeatSubdivisionType.Single); set => Preferences.Set(MetronomeBeatSubdivisionTypeKey, (int)value); }
 
         public int MetronomeNumberOfBeats { get => Preferences.Get(MetronomeNumberOfBeatsKey, 4); set => Preferences.Set(MetronomeNumberOfBeatsKey, value); }
 
@@ -1032,7 +1032,7 @@ namespace GuitarFretboard.Services
 
         public int SwipePlayNotesSequentiallyBpm { get => Preferences.Get(SwipePlayNotesSequentiallyBpmKey, 240); set => Preferences.Set(SwipePlayNotesSequentiallyBpmKey, value); }
 
-        public ScaleSearchType ScaleSearchType { get => (ScaleSearchType)Preferences.Get(ScaleSearchTypeKey, (int)ScaleSearchType.ByName); set => Preferences.Set(ScaleSearchTypeKey, (int)value); }
+        public ScaleSearchType ScaleSearchType { get => (ScaleSearchType)Preferences.Get(ScaleSearchTypeKey, (int)ScaleSearchType.Name); set => Preferences.Set(ScaleSearchTypeKey, (int)value); }
 
         public bool IsScaleSearchApplied { get => Preferences.Get(IsScaleSearchAppliedKey, false); set => Preferences.Set(IsScaleSearchAppliedKey, value); }
 
@@ -1139,9 +1139,9 @@ namespace GuitarFretboard.Services
 
         public string MelodyTrainerMelodyScaleName { get => Preferences.Get(MelodyTrainerMelodyScaleNameKey, DefaultMelodyTrainerMelodyScaleName); set => Preferences.Set(MelodyTrainerMelodyScaleNameKey, value); }
 
-        public MelodyTrainerAdditionalLabelType MelodyTrainerAdditionalLabelType { get => (MelodyTrainerAdditionalLabelType)Preferences.Get(MelodyTrainerAdditionalLabelTypeKey, (int)MelodyTrainerAdditionalLabelType.Chord); set => Preferences.Set(MelodyTrainerAdditionalLabelTypeKey, (int)value); }
+        public MelodyTrainerAdditionalLabelType MelodyTrainerAdditionalLabelType { get => (MelodyTrainerAdditionalLabelType)Preferences.Get(MelodyTrainerAdditionalLabelTypeKey, (int)MelodyTrainerAdditionalLabelType.None); set => Preferences.Set(MelodyTrainerAdditionalLabelTypeKey, (int)value); }
 
-        public RomanNumeralsChordProgressionType TrainerChordProgressionType { get => (RomanNumeralsChordProgressionType)Preferences.Get(TrainerChordProgressionTypeKey, (int)RomanNumeralsChordProgressionType.PurelyHarmonic); set => Preferences.Set(TrainerChordProgressionTypeKey, (int)value); }
+        public RomanNumeralsChordProgressionType TrainerChordProgressionType { get => (RomanNumeralsChordProgressionType)Preferences.Get(TrainerChordProgressionTypeKey, (int)RomanNumeralsChordProgressionType.MajorTonicChord); set => Preferences.Set(TrainerChordProgressionTypeKey, (int)value); }
 
         public bool IsCustomPatternGroupOnTop { get => Preferences.Get(IsCustomPatternGroupOnTopKey, false); set => Preferences.Set(IsCustomPatternGroupOnTopKey, value); }
 

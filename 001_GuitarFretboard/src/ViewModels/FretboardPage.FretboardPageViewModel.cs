@@ -30,7 +30,7 @@ partial class FretboardPageViewModel : BaseViewModel, IAppLifecycleAware
             var transpose = false;
             // Both NotSet and AlwaysAsk show the prompt. NotSet also asks below for a lasting
             // preference.
-            if (_settingsService.FocusKeyChangeAction == FocusKeyChangeAction.NotSet
+            if (_settingsService.FocusKeyChangeAction == FocusKeyChangeAction.None
                 || _settingsService.FocusKeyChangeAction == FocusKeyChangeAction.AlwaysAsk)
             {
                 transpose = await _dialogsService.ShowConfirmation(
@@ -47,7 +47,7 @@ partial class FretboardPageViewModel : BaseViewModel, IAppLifecycleAware
             else if (_settingsService.FocusKeyChangeAction == FocusKeyChangeAction.NeverTranspose)
                 transpose = false;
 
-            if (_settingsService.FocusKeyChangeAction == FocusKeyChangeAction.NotSet)
+            if (_settingsService.FocusKeyChangeAction == FocusKeyChangeAction.None)
             {
                 // The offered lists depend on this answer. Options marked "except this time" store
                 // the opposite preference, and this change still follows the answer already given.

@@ -363,12 +363,12 @@ namespace GuitarFretboard.ViewModels
                 if (result == PurchaseFlowResult.Purchased)
                 {
                     await _navigationService.OpenUpgradedpopupAndAwait("One time purchase forever restored successfully! Pro version of the app granted!");
-                    await _navigationService.SetMainPageAsync(nameof(Services.PageName.FretboardPage));
+                    await _navigationService.SetMainPageAsync(NavigationKeys.FretboardPage, true);
                 }
                 else if (result == PurchaseFlowResult.Subscribed)
                 {
                     await _navigationService.OpenUpgradedpopupAndAwait("Subscription restored successfully! Pro version of the app granted!");
-                    await _navigationService.SetMainPageAsync(nameof(Services.PageName.FretboardPage));
+                    await _navigationService.SetMainPageAsync(NavigationKeys.FretboardPage, true);
                 }
                 else if (result == PurchaseFlowResult.None)
                 {
@@ -402,17 +402,17 @@ namespace GuitarFretboard.ViewModels
 
         private async Task ExecuteNotesTypeSettingsCommand()
         {
-            await _navigationService.NavigateAsync(nameof(Services.PageName.NotesTypeSettingsPage));
+            await _navigationService.NavigateAsync(NavigationKeys.NotesTypeSettingsPage);
         }
 
         private async Task ExecuteIntervalsTypeSettingsCommand()
         {
-            await _navigationService.NavigateAsync(nameof(Services.PageName.IntervalsTypeSettingsPage));
+            await _navigationService.NavigateAsync(NavigationKeys.IntervalsTypeSettingsPage);
         }
 
         private async Task ExecuteFretboardDotsSettingsCommand()
         {
-            await _navigationService.NavigateAsync(nameof(Services.PageName.FretboardDotsSettingsPage));
+            await _navigationService.NavigateAsync(NavigationKeys.FretboardDotsSettingsPage);
         }
 
         private async Task ExecuteBackupAndRestoreCommand()
@@ -454,7 +454,7 @@ namespace GuitarFretboard.ViewModels
                         _focusSelectionService.ClearCache();
 
                         await _dialogsService.ShowMessage("Success", "Restore was successuful.\nIf version of the app where backup was created is different than current app version it is good to restart the app for migration to apply.", "OK", true);
-                        await _navigationService.SetMainPageAsync(nameof(Services.PageName.FretboardPage));
+                        await _navigationService.SetMainPageAsync(NavigationKeys.FretboardPage, true);
                     }
                 }
                 catch (Exception ex)
@@ -475,7 +475,7 @@ namespace GuitarFretboard.ViewModels
             {
                 await _purchaseService.ConsumeOneTimeForeverPurchase();
 
-                await _navigationService.SetMainPageAsync(nameof(Services.PageName.FretboardPage));
+                await _navigationService.SetMainPageAsync(NavigationKeys.FretboardPage, true);
             }
             catch (Exception ex)
             {

@@ -289,7 +289,7 @@ namespace GuitarFretboard.ViewModels
                     await _navigationService.OpenUpgradedpopupAndAwait("Subscription restored successfully! Pro version of the app granted!");
                     await _navigationService.SetMainPageAsync("FretboardPage", true, null);
                 }
-                else if (result == PurchaseFlowResult.ListWasEmpty)
+                else if (result == PurchaseFlowResult.None)
                 {
                     await _dialogsService.ShowMessage("Information", "You haven't bought Pro version of the app", "OK", true);
                 }

@@ -1962,19 +1962,3 @@ class Fretboard : SKCanvasViewWithBorder
     }
 }
 
-/// <summary>
-/// The member order is the enum's value order, so reordering changes any stored or bound numeric
-/// value.
-/// </summary>
-enum InlaysType
-{
-    Dots,
-    HorizontalDots,
-    Teeth,
-    Rectangle,
-    RoundedRectangle,
-    Trapezium,
-    SharkTeeth,
-    Thombus,
-    VerticalThombus
-}

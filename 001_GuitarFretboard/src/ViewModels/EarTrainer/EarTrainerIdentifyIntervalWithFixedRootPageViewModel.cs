@@ -77,7 +77,7 @@ namespace GuitarFretboard.ViewModels.EarTrainer
 
                     // A plain unison gets one root-against-root question here, and the octave of
                     // the root (12 semitones) is then built as a second ascending question.
-                    if (interval.Interval == PureInterval.PerfectUnison && interval.Enharmonic == 0)
+                    if (interval.Interval == PureInterval.Unison && interval.Enharmonic == 0)
                     {
                         // We avoid generating two perfect unison per pair of notes
                         // only one will be generated descending
@@ -142,7 +142,7 @@ namespace GuitarFretboard.ViewModels.EarTrainer
 
                     // This branch is entered only when ascending is also enabled, so the inner add
                     // never runs; with ascending off, a unison is built here at 0 semitones.
-                    if (interval.Interval == PureInterval.PerfectUnison && interval.Enharmonic == 0 && IsIntervalAscending)
+                    if (interval.Interval == PureInterval.Unison && interval.Enharmonic == 0 && IsIntervalAscending)
                     {
                         // We avoid generating two perfect unison per pair of notes
                         // as we don't care about the direction, but only add them if

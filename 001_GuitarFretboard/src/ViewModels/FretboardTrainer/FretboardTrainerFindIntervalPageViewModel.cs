@@ -47,12 +47,12 @@ namespace GuitarFretboard.ViewModels.FretboardTrainer
         public override bool IsFindTrainer => true;
 
         /// <summary>
-        /// The wrong-answer labelling flag is read only when the navigation mode is AppFirstStart.
+        /// The wrong-answer labelling flag is read only when the navigation mode is New.
         /// On any other arrival the field keeps its current value, which is false by default.
         /// </summary>
         public override void OnNavigatedTo(NavigationParameters parameters)
         {
-            if (parameters.NavigationMode == NavigationMode.AppFirstStart &&
+            if (parameters.NavigationMode == NavigationMode.New &&
                 parameters.TryGetValue("showWrongAnswerOnTheFretboard", out bool showWrongAnswerOnTheFretboard))
             {
                 _showWrongAnswerOnTheFretboard = showWrongAnswerOnTheFretboard;

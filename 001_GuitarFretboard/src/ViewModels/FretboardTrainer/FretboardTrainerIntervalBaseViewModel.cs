@@ -205,7 +205,7 @@ internal abstract class FretboardTrainerIntervalBaseViewModel : FretboardTrainer
                     // A unison needs at least two places for the root note, otherwise its only
                     // combination would be the same spot twice, which SetRandomCurrentQuestion
                     // would reject forever.
-                    if ((interval.ToOffset() == IntervalOffset.P1) && (rootNoteLocations.Locations.Count < 2)) continue;
+                    if ((interval.ToOffset() == IntervalOffset.Unison) && (rootNoteLocations.Locations.Count < 2)) continue;
 
                     rootNotes.Add(new IntervalNotesLocationsGenerator(rootNoteLocations.Locations.Count, intervalNoteLocations.Locations.Count)
                         { RootNote = rootNote, IntervalNote = intervalNoteOffset });

@@ -3,7 +3,7 @@ using GuitarFretboard.Extensions;
 using GuitarFretboard.Models;
 using GuitarFretboard.Miscellaneous;
 using GuitarFretboard.Services;
-using GuitarFretboard.Services.MelodyGenerationService;
+using static GuitarFretboard.Services.MelodyGenerationService;
 using GuitarFretboard.Services.Navigation;
 using GuitarFretboard.Services.Timer;
 using GuitarFretboard.Services.Timers;
