@@ -1,7 +1,6 @@
 using Microsoft.Maui.Controls.Xaml;
 using Sentry;
 using GuitarFretboard.Miscellaneous;
-using GuitarFretboard.Pages.MIDIImport;
 using GuitarFretboard.ViewModels;
 using Plugin.InAppBilling;
 

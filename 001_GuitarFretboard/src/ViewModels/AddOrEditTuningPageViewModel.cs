@@ -313,7 +313,7 @@ namespace GuitarFretboard.ViewModels
                 {
                     bool answer = await _dialogsService.ShowConfirmation("Confirmation",
                         "Tuning open notes have been changed which makes all patterns added for this tuning invalid and they will be removed.\n\nProceed?",
-                        "YES", "NO", isDestructive: true);
+                        "YES", "NO");
                     if (!answer)
                     {
                         return;

@@ -2,19 +2,17 @@ using Android.OS;
 
 using GuitarFretboard.Extensions;
 using GuitarFretboard.Helpers;
-using GuitarFretboard.Helpers.SkiaSharp;
-using GuitarFretboard.Messages;
 using GuitarFretboard.Miscellaneous;
 using GuitarFretboard.Models;
+using GuitarFretboard.Navigation;
+using GuitarFretboard.Pages;
+using GuitarFretboard.Pages.Popups;
 using GuitarFretboard.Services;
 using GuitarFretboard.Services.Navigation;
-using GuitarFretboard.Services.Scales;
-using GuitarFretboard.Views;
 
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
-using Microsoft.Maui.Controls.Compatibility.Platform.Android;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Graphics;
 
@@ -39,7 +37,6 @@ using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using System.Linq;
 
-using Lifecycle = GuitarFretboard.Services.Navigation.Lifecycle;
 using ICSharpCode.SharpZipLib.Zip;
 using Microsoft.Maui.Dispatching;
 using GuitarFretboard.Controls.Fretboard;
@@ -396,6 +393,6 @@ internal class InformationPageViewModel : BaseViewModel
 		if (IsBusy)
 			return;
 
-		await _navigationService.NavigateAsync(nameof(ScaleChordHighlightSettingPopup), null);
+		await _navigationService.NavigateAsync(NavigationKeys.ScaleChordHighlightSettingPopup, null);
 	}
 }

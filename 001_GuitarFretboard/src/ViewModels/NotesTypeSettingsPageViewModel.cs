@@ -31,7 +31,7 @@ namespace GuitarFretboard.ViewModels
             // settings.
             _defaultNotesSelection = _settingsService.StaticNotesDefault.DeserializeNotesWithEnharmonics();
 
-            CloseCommand = new LockDelayAsyncCommand(ExecuteCloseCommand, lockInMilliseconds: 250);
+            CloseCommand = new LockDelayAsyncCommand(ExecuteCloseCommand, delayBetweenTap: 250);
             SelectNotesTypeCommand = new LockCommand<NotesTypeSelectable>(ExecuteSelectNotesTypeCommand);
             SelectNoteNameCommand = new LockCommand<NoteWithEnharmonicSelectable>(ExecuteSelectNoteNameCommand);
             SelectAllSharpsCommand = new LockCommand(ExecuteSelectAllSharpsCommand);

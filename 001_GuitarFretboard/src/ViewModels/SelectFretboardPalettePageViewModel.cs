@@ -1,7 +1,6 @@
 using GuitarFretboard.Constants;
 using GuitarFretboard.Controls.Fretboard;
 using GuitarFretboard.Extensions;
-using GuitarFretboard.Mapping;
 using GuitarFretboard.Miscellaneous;
 using GuitarFretboard.Models;
 using GuitarFretboard.Resources;
@@ -44,10 +43,10 @@ class SelectFretboardPalettePageViewModel : BaseViewModel
 
 		// All commands share a 250 ms lock delay, so a double tap does not navigate or open
 		// dialogs twice.
-		CloseCommand = new LockDelayAsyncCommand(ExecuteCloseCommand, delayMilliseconds: 250);
-		SelectFretboardPaletteCommand = new LockDelayAsyncCommand<FretboardPaletteItem>(ExecuteSelectFretboardPaletteCommand, delayMilliseconds: 250);
-		AddFretboardPaletteCommand = new LockDelayAsyncCommand(ExecuteAddFretboardPaletteCommand, delayMilliseconds: 250);
-		OpenContextMenuCommand = new LockDelayAsyncCommand<FretboardPaletteItem>(ExecuteOpenContextMenuCommand, delayMilliseconds: 250);
+		CloseCommand = new LockDelayAsyncCommand(ExecuteCloseCommand, delayBetweenTap: 250);
+		SelectFretboardPaletteCommand = new LockDelayAsyncCommand<FretboardPaletteItem>(ExecuteSelectFretboardPaletteCommand, delayBetweenTap: 250);
+		AddFretboardPaletteCommand = new LockDelayAsyncCommand(ExecuteAddFretboardPaletteCommand, delayBetweenTap: 250);
+		OpenContextMenuCommand = new LockDelayAsyncCommand<FretboardPaletteItem>(ExecuteOpenContextMenuCommand, delayBetweenTap: 250);
 		SelectInlaysTypeCommand = new LockCommand<InlaysTypeSelectable>(ExzecuteSelectInlaysTypeCommand);
 	}
 

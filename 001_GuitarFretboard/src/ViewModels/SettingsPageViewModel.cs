@@ -418,8 +418,8 @@ namespace GuitarFretboard.ViewModels
         private async Task ExecuteBackupAndRestoreCommand()
         {
             string selection = await _dialogsService.ShowActionList(
-                options: new string[] { "Backup", "Restore" },
-                cancellable: true);
+                actions: new string[] { "Backup", "Restore" },
+                closeWhenClickedOutside: true);
 
             if (selection == "Backup")
             {
@@ -487,12 +487,12 @@ namespace GuitarFretboard.ViewModels
 
         private async Task ExecuteSelectFocusKeyChangeActionCommand()
         {
-            string action = await _dialogsService.ShowActionList(options: new string[]
+            string action = await _dialogsService.ShowActionList(actions: new string[]
             {
                 FocusKeyChangeActionToString(FocusKeyChangeAction.AlwaysTranspose),
                 FocusKeyChangeActionToString(FocusKeyChangeAction.NeverTranspose),
                 FocusKeyChangeActionToString(FocusKeyChangeAction.AlwaysAsk)
-            }, cancellable: true);
+            }, closeWhenClickedOutside: true);
 
             if (!string.IsNullOrEmpty(action))
                 FocusKeyChangeAction = StringToFocusKeyChangeAction(action);

@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Threading.Tasks;
 using GuitarFretboard.Controls.Fretboard;
-using GuitarFretboard.Enums;
 using GuitarFretboard.Extensions;
 using GuitarFretboard.Helpers;
 using GuitarFretboard.Models;

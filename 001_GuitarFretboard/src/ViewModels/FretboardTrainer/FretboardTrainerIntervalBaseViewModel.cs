@@ -1,7 +1,6 @@
 using GuitarFretboard.Extensions;
 using GuitarFretboard.Helpers;
 using GuitarFretboard.Models;
-using GuitarFretboard.Models.GuitarProperties;
 using GuitarFretboard.Services;
 using GuitarFretboard.Services.Navigation;
 using GuitarFretboard.Services.Timer;

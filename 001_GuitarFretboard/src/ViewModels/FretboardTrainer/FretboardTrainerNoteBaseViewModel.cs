@@ -1,4 +1,3 @@
-using GuitarFretboard.Models.GuitarProperties;
 using GuitarFretboard.Extensions;
 using GuitarFretboard.Models;
 using GuitarFretboard.Services;

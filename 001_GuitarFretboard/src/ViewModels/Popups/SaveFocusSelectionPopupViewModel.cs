@@ -131,7 +131,7 @@ internal class SaveFocusSelectionPopupViewModel : BaseViewModel
             _telemetryService.TrackAction("UpdateFocusSelection");
         }
 
-        _ = await _navigationService.GoBackAsync();
+        await _navigationService.GoBackAsync();
 
         IsBusy = false;
     }

@@ -427,7 +427,7 @@ internal class ScaleChordHighlightSettingsPopupViewModel : BaseViewModel
             { ConstantsService.ParamColor, CustomChordHighlightBadgeTextColor }
         };
 
-        _ = await _navigationService.NavigateAsync(ConstantsService.NavigationPopupColorPicker, parameters);
+        await _navigationService.NavigateAsync(ConstantsService.NavigationPopupColorPicker, parameters);
     }
 
     /// <summary>
@@ -449,7 +449,7 @@ internal class ScaleChordHighlightSettingsPopupViewModel : BaseViewModel
             { ConstantsService.ParamColor, CustomChordHighlightBadgeBorderColor }
         };
 
-        _ = await _navigationService.NavigateAsync(ConstantsService.NavigationPopupColorPicker, parameters);
+        await _navigationService.NavigateAsync(ConstantsService.NavigationPopupColorPicker, parameters);
     }
 
     /// <summary>
@@ -470,7 +470,7 @@ internal class ScaleChordHighlightSettingsPopupViewModel : BaseViewModel
             { ConstantsService.ParamColor, CustomChordHighlightBadgeBackgroundColor }
         };
 
-        _ = await _navigationService.NavigateAsync(ConstantsService.NavigationPopupColorPicker, parameters);
+        await _navigationService.NavigateAsync(ConstantsService.NavigationPopupColorPicker, parameters);
     }
 
     /// <summary>
@@ -491,7 +491,7 @@ internal class ScaleChordHighlightSettingsPopupViewModel : BaseViewModel
             { ConstantsService.ParamColor, CustomChordNoteHighlightColor }
         };
 
-        _ = await _navigationService.NavigateAsync(ConstantsService.NavigationPopupColorPicker, parameters);
+        await _navigationService.NavigateAsync(ConstantsService.NavigationPopupColorPicker, parameters);
     }
 
     /// <summary>

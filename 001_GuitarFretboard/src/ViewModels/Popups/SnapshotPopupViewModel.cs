@@ -3,7 +3,6 @@ using GuitarFretboard.Miscellaneous;
 using GuitarFretboard.Models;
 using GuitarFretboard.Services;
 using GuitarFretboard.Services.Navigation;
-using GuitarFretboard.Views.Questions;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
