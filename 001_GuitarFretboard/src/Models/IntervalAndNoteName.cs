@@ -1,0 +1,8 @@
+namespace GuitarFretboard.Models
+{
+    class IntervalAndNoteName
+    {
+        public string IntervalName { get; set; }
+        public string NoteName { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace GuitarFretboard.Models
+{
+    class IntervalTypeSelectable : Selectable
+    {
+        public IntervalsType Type { get; set; }
+    }
+}

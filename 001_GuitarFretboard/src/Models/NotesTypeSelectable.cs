@@ -1,0 +1,7 @@
+namespace GuitarFretboard.Models
+{
+    class NotesTypeSelectable : Selectable
+    {
+        public NotesType Type { get; set; }
+    }
+}
