@@ -5,7 +5,6 @@ using Microsoft.Maui.Controls.Xaml;
 
 namespace GuitarFretboard.Controls;
 
-[XamlFilePath("Controls\\ExtendedIntegerPicker.xaml")]
 public partial class ExtendedIntegerPicker : Grid
 {
 	/// <summary>
