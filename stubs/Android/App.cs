@@ -55,6 +55,8 @@ namespace Android.App
 
 		public Android.Views.Window Window { get; }
 
+		public Android.Media.Stream VolumeControlStream { get; set; }
+
 		public virtual void StartActivityForResult(Intent intent, int requestCode)
 		{
 			lock (StartedForResult)

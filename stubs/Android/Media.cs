@@ -3,6 +3,11 @@ using Android.Content.Res;
 
 namespace Android.Media;
 
+public enum Stream
+{
+	Music = 3
+}
+
 public class SoundPool
 {
 	public record PlayedSound(int SampleId, string FilePath, DateTime Time);
