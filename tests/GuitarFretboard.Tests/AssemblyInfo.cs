@@ -1,0 +1,2 @@
+// The app keeps one Application.Current, one set of device stand-ins and one database path per process.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]

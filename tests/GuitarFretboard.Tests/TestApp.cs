@@ -1,0 +1,94 @@
+using Android.Media;
+using Android.Runtime;
+using GuitarFretboard.Pages;
+using GuitarFretboard.Platforms.Android.Services.Navigation;
+using GuitarFretboard.Services;
+using GuitarFretboard.Services.Navigation;
+
+namespace GuitarFretboard.Tests;
+
+/// <summary>
+/// Starts the app as Android does (MainApplication, then MainActivity) on the device stand-ins, in one data
+/// folder per test run that each start empties first, and waits until the fretboard page is on top.
+/// </summary>
+internal sealed class TestApp
+{
+    private static readonly string DataDirectory = Path.Combine(Path.GetTempPath(), $"guitarfretboard-tests-{Environment.ProcessId}");
+    private static readonly SemaphoreSlim OneAppAtATime = new(1, 1);
+
+    public IServiceProvider Services { get; private init; }
+    public MainActivity Activity { get; private init; }
+    public INavigationService Navigation => Services.GetRequiredService<INavigationService>();
+    public ISettingsService Settings => Services.GetRequiredService<ISettingsService>();
+    public Window Window => (Window)Activity.MauiWindow;
+
+    public Page CurrentPage => Window.Page is NavigationPage navigationPage ? navigationPage.CurrentPage : Window.Page;
+
+    public PopupPage TopPopup => ((PopupService)Services.GetRequiredService<IPopupService>()).AttachedPopups(Window).LastOrDefault();
+
+    public List<string> Sounds
+    {
+        get
+        {
+            lock (SoundPool.Plays)
+                return SoundPool.Plays.Select(x => Path.GetFileName(x.FilePath)).ToList();
+        }
+    }
+
+    /// <summary>Starts the app; keepData keeps the folder of the previous start, as a second start of the device would.</summary>
+    public static async Task<TestApp> StartAsync(bool keepData = false)
+    {
+        await OneAppAtATime.WaitAsync();
+        try
+        {
+            if (!keepData && Directory.Exists(DataDirectory))
+                Directory.Delete(DataDirectory, true);
+
+            Stubs.Device.Install(DataDirectory, "1.0.5");
+            lock (SoundPool.Plays)
+                SoundPool.Plays.Clear();
+
+            var application = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+            application.OnCreate();
+            var activity = new MainActivity();
+            activity.PerformCreate();
+            activity.PerformResume();
+
+            var app = new TestApp { Services = IPlatformApplication.Current.Services, Activity = activity };
+            await app.WaitUntil(() => app.CurrentPage is FretboardPage && app.CurrentPage.BindingContext is ViewModels.FretboardPageViewModel { IsBusy: false });
+            return app;
+        }
+        finally
+        {
+            OneAppAtATime.Release();
+        }
+    }
+
+    public async Task NavigateAsync(string key, NavigationParameters parameters = null)
+    {
+        await Navigation.NavigateAsync(key, parameters);
+        await Settle();
+    }
+
+    public async Task GoBackAsync(NavigationParameters parameters = null)
+    {
+        await Navigation.GoBackAsync(parameters);
+        await Settle();
+    }
+
+    /// <summary>Gives the view models' fire-and-forget work time to end.</summary>
+    public static Task Settle() => Task.Delay(300);
+
+    public async Task WaitUntil(Func<bool> condition, int timeoutMilliseconds = 20000)
+    {
+        var start = Environment.TickCount64;
+        while (!condition())
+        {
+            if (Environment.TickCount64 - start > timeoutMilliseconds)
+                throw new TimeoutException($"Waited in vain; the page on top is {CurrentPage?.GetType().Name}.");
+            await Task.Delay(20);
+        }
+    }
+
+    public T ViewModel<T>() where T : class => (TopPopup?.BindingContext as T) ?? (CurrentPage.BindingContext as T);
+}
