@@ -1,4 +1,4 @@
-using GuitarFretboard.ViewModels;
+using GuitarFretboard.Models;
 
 namespace GuitarFretboard.Pages;
 
@@ -6,19 +6,21 @@ namespace GuitarFretboard.Pages;
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class AddOrEditFretboardPalettePage : BasePage
 {
-    /// <summary>
-    /// Page and view model come from the caller; the view model reaches the colour picker only
-    /// through the page passed here.
-    /// </summary>
-    public AddOrEditFretboardPalettePage(AddOrEditFretboardPalettePageViewModel viewModel, Pages.ColorPickerPage colorPickerPage)
-        : base(viewModel)
+    public AddOrEditFretboardPalettePage()
     {
         InitializeComponent();
-        InitializeSafeArea();
 
-        viewModel.ColorPickerPage = colorPickerPage;
-        // Set after InitializeComponent so the view model gets this page's Navigation for pushing
-        // the picker.
-        viewModel.Navigation = Navigation;
+        // The strings entry is a group with its own expandable list; the preset swatches pick a
+        // colour for the open picker.
+        BindableLayout.SetItemTemplateSelector(colorSettingsLayout, new ColorSettingTemplateSelector(
+            (DataTemplate)Resources["ColorSettingDataTemplate"],
+            new DataTemplate(new GroupColorSettingTemplate { Root = this }.LoadDataTemplate)));
+        BindableLayout.SetItemTemplate(presetColorsLayout, new DataTemplate(new ColorItemTemplate().LoadDataTemplate));
+    }
+
+    private sealed class ColorSettingTemplateSelector(DataTemplate colorSettingTemplate, DataTemplate groupColorSettingTemplate) : DataTemplateSelector
+    {
+        protected override DataTemplate OnSelectTemplate(object item, BindableObject container) =>
+            item is GroupColorSetting ? groupColorSettingTemplate : colorSettingTemplate;
     }
 }

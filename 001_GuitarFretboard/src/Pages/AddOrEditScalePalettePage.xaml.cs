@@ -13,5 +13,6 @@ public partial class AddOrEditScalePalettePage : BasePage
     public AddOrEditScalePalettePage()
     {
         InitializeComponent();
+        intervalsGrid.ItemTemplate = CreatePaletteColorTemplate();
     }
 }

@@ -9,6 +9,7 @@ public partial class SelectFretboardPalettePage : BasePage
     public SelectFretboardPalettePage()
     {
         InitializeComponent();
+        InitializeContent();
 #if AMAZON
 		BannerAd.IsVisible = false;
 #endif

@@ -4,7 +4,6 @@ using GuitarFretboard.ViewModels;
 
 namespace GuitarFretboard.Pages;
 
-[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class SelectFretboardPalettePage : BasePage
 {
     /// <summary>

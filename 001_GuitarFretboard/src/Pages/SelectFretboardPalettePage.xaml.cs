@@ -9,17 +9,16 @@ using System.Runtime.CompilerServices;
 
 namespace GuitarFretboard.Pages;
 
-[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class SelectFretboardPalettePage : BasePage
 {
     /// <summary>
-    /// Builds the page in code; the palette template is created once and shared by the custom and
-    /// built-in lists, and the header title hides while IsBusy.
+    /// Builds the page in code; the palette template, from the XAML's resources, is shared by the
+    /// custom and built-in lists, and the header title hides while IsBusy.
     /// </summary>
-    private void InitializeComponent()
+    private void InitializeContent()
     {
         var inverseBoolConverter = new InverseBoolConverter();
-        var fretboardPaletteTemplate = new DataTemplate(LoadFretboardPaletteTemplate);
+        var fretboardPaletteTemplate = (DataTemplate)Resources["FretboardPaletteTemplate"];
 
         Resources = new ResourceDictionary
         {
@@ -79,7 +78,7 @@ public partial class SelectFretboardPalettePage : BasePage
             Spacing = 0
         };
         inlaysList.SetBinding(BindableLayout.ItemsSourceProperty, "InlaysTypes");
-        BindableLayout.SetItemTemplate(inlaysList, new DataTemplate(LoadInlaysTypeTemplate));
+        BindableLayout.SetItemTemplate(inlaysList, CreateInlaysTypeTemplate());
         inlaysScroll.Content = inlaysList;
         header.Children.Add(inlaysScroll);
 

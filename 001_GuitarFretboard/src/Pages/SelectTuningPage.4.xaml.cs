@@ -1,14 +1,7 @@
-using Android.Content;
 using GuitarFretboard.Controls;
 using GuitarFretboard.Models;
-using GuitarFretboard.Pages.HomePageSections;
 using GuitarFretboard.Resources;
-using GuitarFretboard.Services.TunerServices;
-using GuitarFretboard.Utilities;
 using GuitarFretboard.ViewModels;
-using GuitarFretboard.ViewModels.Tuners;
-using GuitarFretboard.ViewModels.ToolsAndOptions.Fretboard;
-using GuitarFretboard.ViewModels.Translation;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls.Shapes;
 using GuitarFretboard.Constants;

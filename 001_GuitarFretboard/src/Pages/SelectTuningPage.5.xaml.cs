@@ -10,11 +10,6 @@ namespace GuitarFretboard.Pages;
 public partial class SelectTuningPage : BasePage
 {
 
-    public SelectTuningPage()
-    {
-        InitializeComponent();
-    }
-    
     // Header template for each tuning category group
 	DataTemplate LoadDataTemplate()
 	{
@@ -41,18 +36,5 @@ public partial class SelectTuningPage : BasePage
 
 			return rootNode;
 		});
-	}
-
-	/// <summary>
-	/// Page resources win over application resources with the same key; a key found in neither
-	/// throws KeyNotFoundException instead of returning null.
-	/// </summary>
-	object FindStaticResource(string key)
-	{
-		if (Resources != null && Resources.TryGetValue(key, out var value))
-			return value;
-		if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-			return value;
-		throw new KeyNotFoundException($"StaticResource not found for key {key}");
 	}
 }

@@ -1,9 +1,6 @@
-using GuitarFretboard.Common;
 using Microsoft.Maui.Controls;
-using GuitarFretboard.Objects;
 using GuitarFretboard.Models;
 using Microsoft.Maui.Graphics;
-using GuitarFretboard.Data;
 
 namespace GuitarFretboard.Pages;
 
@@ -14,5 +11,10 @@ public partial class SelectTuningPage : BasePage
 	{
 		// Builds the page from its markup; named elements stay null before this.
 		InitializeComponent();
+
+		// The templates CreateTuningCategoryView looks up, then one such view per column.
+		Resources["TuningTemplate"] = CreateTuningItemTemplate();
+		Resources["TuningGroupTemplate"] = LoadDataTemplate();
+		BindableLayout.SetItemTemplate(tuningCategoriesColumns, new DataTemplate(CreateTuningCategoryView));
     }
 }

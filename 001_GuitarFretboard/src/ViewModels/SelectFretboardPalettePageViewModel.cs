@@ -150,11 +150,10 @@ class SelectFretboardPalettePageViewModel : BaseViewModel
 		{
 			if (_selectedFretboardPaletteNeedsRefresh)
 			{
-				// Runs only when a palette whose id equals the saved selection was added or edited
-				// and nothing was selected since. The selection is then looked up in
-				// CustomPalettes, so it must be a custom palette, and First throws if that id is
-				// no longer in the reloaded list.
-				FretboardPalette fretboardPalette = CustomPalettes.First(x => x.FretboardPalette.Id == _settingsService.SelectedFretboardPaletteId).FretboardPalette;
+				// Runs when the selected custom palette was edited, or when the selected one was
+				// removed and the first system palette took its place, and nothing was selected
+				// since.
+				FretboardPalette fretboardPalette = Palettes.Concat(CustomPalettes).First(x => x.FretboardPalette.Id == _settingsService.SelectedFretboardPaletteId).FretboardPalette;
 				parameters.Add("fretboardPalette", fretboardPalette);
 			}
 
@@ -248,11 +247,9 @@ class SelectFretboardPalettePageViewModel : BaseViewModel
 
 			if (_settingsService.SelectedFretboardPaletteId == fretboardPalette.Id)
 			{
-				// First set this to false, because we are going back to SettingsPage
-				_selectedFretboardPaletteNeedsRefresh = false;
-
-				// Reset selected. If we will reload fretboard palettes than we can't pass parameters to SettingsPage to return Id of selected fretboard palette. Since every time after removing we open SelectFretboardPalettePage, this is how we will emulate refreshed SettingsPage
-				_settingsService.SelectedFretboardPaletteId = 0;
+				// The first system palette is selected instead and handed back on close.
+				_selectedFretboardPaletteNeedsRefresh = true;
+				_settingsService.SelectedFretboardPaletteId = Palettes.First().FretboardPalette.Id;
 			}
 
 			// The palette is deleted before the lists reload, so the removed item is gone from

@@ -119,10 +119,9 @@ namespace GuitarFretboard.ViewModels
             {
                 if (_selectedScalePaletteNeedsRefresh)
                 {
-                    // Only set after a custom palette that is currently selected was added or
-                    // edited, and cleared when a palette is selected or the selected one removed,
-                    // so the selected id should still be among the custom palettes here.
-                    var selectedPalette = CustomPalettes.First(x => x.Id == _settingsService.SelectedScalePaletteId);
+                    // Set after the selected custom palette was edited, or after the selected one
+                    // was removed and the first system palette took its place.
+                    var selectedPalette = Palettes.Concat(CustomPalettes).First(x => x.Id == _settingsService.SelectedScalePaletteId);
                     parameters.Add("scalePalette", selectedPalette);
                 }
             }
@@ -243,14 +242,12 @@ namespace GuitarFretboard.ViewModels
                 _telemetryService.TrackAction("RemoveScalePalette");
                 #endregion
 
-                // If selected id is deleted, set selected palette to default (0)
+                // If the selected palette is deleted, the first system palette is selected
+                // instead and handed back on close.
                 if (_settingsService.SelectedScalePaletteId == scalePalette.Id)
                 {
-                    // The deleted palette will no longer be in CustomPalettes, so the refresh
-                    // lookup on close must not run for it.
-                    _selectedScalePaletteNeedsRefresh = false;
-                    // Selection falls back to the default id, 0, before the row is deleted.
-                    _settingsService.SelectedScalePaletteId = default;
+                    _selectedScalePaletteNeedsRefresh = true;
+                    _settingsService.SelectedScalePaletteId = Palettes.First().Id;
                 }
 
                 await _scalePaletteService.DeleteScalePalette(scalePalette.Id);
