@@ -1,4 +1,3 @@
-using GuitarFretboard.Enums;
 using GuitarFretboard.Extensions;
 using GuitarFretboard.Models;
 using GuitarFretboard.Services;
@@ -37,10 +36,8 @@ partial class FretboardPageViewModel : BaseViewModel, IAppLifecycleAware
                     title: "Key change",
                     message: $"You are changing the key from {NotesType.GetNameForNote(previousKey)} to {NotesType.GetNameForNote(key)}.\n" +
                              $"Do you wish to try to transpose focus mask to the new key?",
-                    okText: "YES",
-                    cancelText: "NO",
-                    addHints: true,
-                    autoCancelAndOk: true);
+                    acceptButtonTitle: "YES",
+                    declineButtonTitle: "NO");
             }
             else if (_settingsService.FocusKeyChangeAction == FocusKeyChangeAction.AlwaysTranspose)
                 transpose = true;
@@ -54,7 +51,7 @@ partial class FretboardPageViewModel : BaseViewModel, IAppLifecycleAware
                 var actionList = transpose
                     ? new List<string> { "Always transpose", "Always ask", "Never transpose except this time" }
                     : new List<string> { "Never transpose", "Always ask", "Always transpose except this time" };
-                var action = await _dialogsService.ShowActionList(actionList, shouldOrderActions: false);
+                var action = await _dialogsService.ShowActionList(actionList);
                 // If the list is dismissed, no branch matches and the setting stays NotSet, so
                 // both prompts appear again on the next key change.
                 if (action == "Always transpose" || action == "Always transpose except this time")

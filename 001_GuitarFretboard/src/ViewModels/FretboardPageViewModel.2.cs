@@ -2,7 +2,6 @@ using GuitarFretboard.Services;
 using GuitarFretboard.Services.Navigation;
 using System.Windows.Input;
 using System;
-using GuitarFretboard.Resources.Localization;
 using System.Collections.Generic;
 using GuitarFretboard.Controls;
 using GuitarFretboard.Models;

@@ -10,7 +10,6 @@ using GuitarFretboard.Miscellaneous;
 using GuitarFretboard.Models;
 using GuitarFretboard.Services;
 using GuitarFretboard.Services.Navigation;
-using GuitarFretboard.Views;
 using Microsoft.Maui.Graphics;
 using Application = Microsoft.Maui.Controls.Application;
 using Colors = Microsoft.Maui.Graphics.Colors;
@@ -151,7 +150,7 @@ namespace GuitarFretboard.ViewModels
             // The context menu is not offered for custom patterns marked pro.
             if ((item.Pattern.IsPro == true) && (item.Pattern.IsSystem == false)) return;
                         
-            string action = await _dialogsService.ShowActionList(new List<string>() { "Rename", "Edit", "Clone", "Remove" }, showCancel: true);
+            string action = await _dialogsService.ShowActionList(new List<string>() { "Rename", "Edit", "Clone", "Remove" });
 
             if (action == "Remove")
             {

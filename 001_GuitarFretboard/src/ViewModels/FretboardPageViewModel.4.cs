@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
+using MenuItem = GuitarFretboard.Models.MenuItem;
 
 namespace GuitarFretboard.ViewModels
 {

@@ -6,7 +6,6 @@ using GuitarFretboard.Extensions;
 using GuitarFretboard.Models;
 using GuitarFretboard.Services;
 using GuitarFretboard.Services.Navigation;
-using GuitarFretboard.Services.Users;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
