@@ -794,6 +794,8 @@ namespace GuitarFretboard.ViewModels
             // ExecuteAcceptFocusCommand stores either null or a non-empty list.
             IsFocused = _settingsService.FocusedFretLocations != null;
 
+            await SelectDefaultsIfNeeded();
+
             _tuning = await _tuningService.GetTuning(_settingsService.SelectedTuningId);
             TuningName = _tuning.Name;
             _notePlayerService.Load(_tuning.Instrument);
@@ -832,6 +834,23 @@ namespace GuitarFretboard.ViewModels
             await InitializePatterns();
 
             IsBusy = false;
+        }
+
+        /// <summary>
+        /// A new database (first start, or after a reset) has nothing selected: the standard tuning,
+        /// the major scale and the first system palettes are selected. A scale id of 0 with stored
+        /// intervals is a user's own interval selection and is kept.
+        /// </summary>
+        private async Task SelectDefaultsIfNeeded()
+        {
+            if (_settingsService.SelectedTuningId == 0)
+                _settingsService.SelectedTuningId = (await _tuningService.GetTuningBySystemName("E STANDARD")).Id;
+            if (_settingsService.SelectedScaleId == 0 && _settingsService.SelectedIntervals == null)
+                _settingsService.SelectedScaleId = (await _scaleService.GetScaleBySystemName("IONIAN")).Id;
+            if (_settingsService.SelectedScalePaletteId == 0)
+                _settingsService.SelectedScalePaletteId = (await _scalePaletteService.GetScalePaletteBySystemName("RAINBOW")).Id;
+            if (_settingsService.SelectedFretboardPaletteId == 0)
+                _settingsService.SelectedFretboardPaletteId = (await _fretboardPaletteService.GetFretboardPaletteBySystemName("DARK WOOD")).Id;
         }
 
         /// <summary>
