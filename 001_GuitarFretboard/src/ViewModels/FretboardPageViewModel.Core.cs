@@ -594,6 +594,16 @@ namespace GuitarFretboard.ViewModels
 
         #region Overrides
 
+        /// <summary>
+        /// IsBusy stays set until OnNavigatedTo has built the fretboard.
+        /// </summary>
+        public override void Initialize(NavigationParameters parameters)
+        {
+            base.Initialize(parameters);
+
+            IsBusy = true;
+        }
+
         public override async void OnNavigatedTo(NavigationParameters parameters)
         {
             base.OnNavigatedTo(parameters);
@@ -770,8 +780,6 @@ namespace GuitarFretboard.ViewModels
         /// </summary>
         private async Task InitializeFretboardPage()
         {
-            IsBusy = true;
-
             NotesType = _settingsService.NotesType;
             IntervalsType = _settingsService.IntervalsType;
             NoteMarkerType = _settingsService.NoteMarkerType;
