@@ -284,7 +284,6 @@ public static class MauiProgram
                 if (activity is MainActivity) {
                     // The hardware volume keys change the music stream the samples play on.
                     activity.VolumeControlStream = Android.Media.Stream.Music;
-                    _ = AudioService.Instance;
                 }
             }));
 #endif

@@ -13,7 +13,7 @@ namespace GuitarFretboard.Services.Navigation
         public bool TryGetValue<T>(string key, out T value)
         {
             var innerValue = default(object);
-            if (TryGetValue(key, out innerValue))
+            if (base.TryGetValue(key, out innerValue))
             {
                 if (innerValue is T)
                 {
