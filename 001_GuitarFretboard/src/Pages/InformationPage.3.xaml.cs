@@ -11,7 +11,7 @@ namespace GuitarFretboard.Pages
         /// exposing Note and Mode, while the tap command and the intervals toggle come from the
         /// page's BindingContext via informationPageRoot.
         /// </summary>
-        private object LoadDataTemplate()
+        private object LoadModeTemplate()
         {
             var grid = new Grid
             {

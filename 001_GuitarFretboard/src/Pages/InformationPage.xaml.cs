@@ -5,6 +5,15 @@ namespace GuitarFretboard.Pages;
 
 public partial class InformationPage : BasePage
 {
+    public InformationPage()
+    {
+        InitializeComponent();
+
+        BindableLayout.SetItemTemplate(degreesLayout, (DataTemplate)LoadDataTemplate());
+        BindableLayout.SetItemTemplate(modesLayout, new DataTemplate(LoadModeTemplate));
+        BindableLayout.SetItemTemplate(chordsLayout, CreateScaleDegreeTemplate());
+    }
+
     /// <summary>
     /// Loads the data template for a scale degree.
     /// </summary>
@@ -21,13 +30,13 @@ public partial class InformationPage : BasePage
             {
                 Padding = new Thickness(10, 5, 5, 5)
             };
-            // Resources are looked up when the template builds an item, so the converter, font and
-            // colour keys must exist in this page's resources by then or the indexer throws.
+            // Resources are looked up when the template builds an item, in this page's resources
+            // and then the application's (the theme keys live there).
             stackLayout.SetBinding(
                 VisualElement.BackgroundColorProperty,
                 new Binding(
                     nameof(ScaleDegreeInfo.Note),
-                    converter: (IValueConverter)Resources["NoteToColorConverter"]));
+                    converter: (IValueConverter)FindResource("NoteToColorConverter")));
 
             stackLayout.Spacing = 0;
             stackLayout.WidthRequest = 150;
@@ -38,12 +47,12 @@ public partial class InformationPage : BasePage
                 FontSize = 18,
                 HorizontalOptions = LayoutOptions.Center,
             };
-            intervalLabel.SetValue(Label.FontFamilyProperty, Resources["MainBoldFont"]);
+            intervalLabel.SetValue(Label.FontFamilyProperty, FindResource("MainBoldFont"));
             intervalLabel.SetBinding(
                 Label.TextProperty,
                 new Binding(
                     nameof(ScaleDegreeInfo.IntervalName)));
-            intervalLabel.SetValue(Label.TextColorProperty, Resources["MainTextColor"]);
+            intervalLabel.SetValue(Label.TextColorProperty, FindResource("MainTextColor"));
             stackLayout.Children.Add(intervalLabel);
 
             // Note name label
@@ -52,12 +61,12 @@ public partial class InformationPage : BasePage
                 FontSize = 18,
                 HorizontalOptions = LayoutOptions.Center,
             };
-            noteLabel.SetValue(Label.FontFamilyProperty, Resources["MainBoldFont"]);
+            noteLabel.SetValue(Label.FontFamilyProperty, FindResource("MainBoldFont"));
             noteLabel.SetBinding(
                 Label.TextProperty,
                 new Binding(
                     nameof(ScaleDegreeInfo.NoteName)));
-            noteLabel.SetValue(Label.TextColorProperty, Resources["MainTextColor"]);
+            noteLabel.SetValue(Label.TextColorProperty, FindResource("MainTextColor"));
             stackLayout.Children.Add(noteLabel);
 
             // Both labels bind relative to the item's ScaleDegreeInfo, inherited through this

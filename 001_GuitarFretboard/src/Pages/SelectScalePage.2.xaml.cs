@@ -1,6 +1,5 @@
-using GuitarFretboard.Controls.Keyboard;
-using GuitarFretboard.Controls.RecyclerView;
 using GuitarFretboard.Models;
+using GuitarFretboard.Pages.DataTemplateSelectors;
 using GuitarFretboard.Resources;
 using GuitarFretboard.ViewModels;
 using System.Threading;
@@ -17,8 +16,12 @@ public partial class SelectScalePage : BasePage
 
     public SelectScalePage()
     {
-        // Must run first so the XAML-named elements such as recyclerView exist before anything
-        // uses them.
+        // Must run first so the XAML-named elements and resources such as the menu item template
+        // selector exist before anything uses them.
         InitializeComponent();
+
+        var menuItemTemplateSelector = (ScaleMenuItemTemplateSelector)Resources["ScaleMenuItemTemplateSelector"];
+        menuItemTemplateSelector.AddScaleTemplate = CreateAddCustomScaleTemplate();
+        menuItemTemplateSelector.AddFavoriteScaleTemplate = new DataTemplate(new AddFavoriteScaleTemplate(this).LoadDataTemplate);
     }
 }

@@ -4,17 +4,11 @@ using GuitarFretboard.Models;
 using GuitarFretboard.Pages.DataTemplateSelectors;
 using GuitarFretboard.Resources;
 using GuitarFretboard.ViewModels;
-using Partitioning;
 
 namespace GuitarFretboard.Pages;
 
 public partial class SelectScalePage : BasePage
 {
-	/// <summary>
-	/// Every read builds a new toolbar.
-	/// </summary>
-	public override View ToolbarView { get => new ToolbarGoBack(); set { } }
-
 	protected override async void OnAppearing()
 	{
 		base.OnAppearing();

@@ -9,11 +9,6 @@ namespace GuitarFretboard.Pages.Popups;
 
 public partial class FindScalePopup : BasePopup
 {
-	public FindScalePopup()
-	{
-		InitializeComponent();
-	}
-
 	private DataTemplate CreateIntervalButtonTemplate()
 	{
 		return new DataTemplate(() =>

@@ -21,6 +21,9 @@ public partial class FindScalePopup : BasePopup
     public FindScalePopup()
     {
         InitializeComponent();
+
+        BindableLayout.SetItemTemplate(searchTypesLayout, CreateSearchTypeTemplate());
+        Resources["IntervalButtonTemplate"] = CreateIntervalButtonTemplate();
     }
 
     protected override void OnBindingContextChanged()

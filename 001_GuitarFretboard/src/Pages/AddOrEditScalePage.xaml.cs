@@ -1,0 +1,10 @@
+namespace GuitarFretboard.Pages
+{
+    public partial class AddOrEditScalePage : BasePage
+    {
+        public AddOrEditScalePage()
+        {
+            InitializeComponent();
+        }
+    }
+}
