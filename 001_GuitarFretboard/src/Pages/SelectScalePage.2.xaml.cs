@@ -20,8 +20,8 @@ public partial class SelectScalePage : BasePage
         // selector exist before anything uses them.
         InitializeComponent();
 
-        var menuItemTemplateSelector = (ScaleMenuItemTemplateSelector)Resources["ScaleMenuItemTemplateSelector"];
-        menuItemTemplateSelector.AddScaleTemplate = CreateAddCustomScaleTemplate();
-        menuItemTemplateSelector.AddFavoriteScaleTemplate = new DataTemplate(new AddFavoriteScaleTemplate(this).LoadDataTemplate);
+        var menuItemTemplateSelector = (ScaleMenuItemDataTemplateSelector)Resources["ScaleMenuItemDataTemplateSelector"];
+        menuItemTemplateSelector.AddScaleItemTemplate = CreateAddCustomScaleTemplate();
+        menuItemTemplateSelector.AddFavoriteScaleItemTemplate = new DataTemplate(new AddFavoriteScaleTemplate(this).LoadDataTemplate);
     }
 }

@@ -151,7 +151,7 @@ namespace GuitarFretboard.Services
                             // count.
                             if (!canHaveMoreNotes && dbScale.Intervals.Count() != intervalsForRoots.First().intervals.Count())
                             {
-                                return Array.Empty<ScaleInfoWithRoot>();
+                                return new List<ScaleInfoWithRoot>();
                             }
 
                             var result = new List<ScaleInfoWithRoot>();
