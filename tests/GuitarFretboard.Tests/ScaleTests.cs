@@ -19,14 +19,14 @@ public class ScaleTests
 
 		selectScale.AddFavoriteScaleCommand.Execute(null);
 		selectScale.SelectScaleCommand.Execute(ScaleItems(selectScale).First(x => x.Name == "Dorian"));
-		await Until(() => ScaleItems(selectScale).Any(x => x.Scale.IsFavorite && x.Name == "Dorian"));
+		await app.WaitUntil(() => ScaleItems(selectScale).Any(x => x.Scale.IsFavorite && x.Name == "Dorian"));
 		Assert.Single(await app.Services.GetRequiredService<IFavoriteScaleService>().GetAll());
 
 		var find = await OpenFindScalePopup(app, selectScale);
 		find.SelectSearchTypeCommand.Execute(find.SearchTypes.Single(x => x.Type == ScaleSearchType.Name));
 		find.SearchText = "No such scale";
 		find.SearchCommand.Execute(null);
-		await Until(() => app.TopPopup == null && selectScale.NoResults);
+		await app.WaitUntil(() => app.TopPopup == null && selectScale.NoResults);
 
 		// C, Eb and G, and no other note: the minor triad on C.
 		find = await OpenFindScalePopup(app, selectScale);
@@ -35,13 +35,13 @@ public class ScaleTests
 			find.SelectNoteOffsetCommand.Execute(find.NoteOffsetsOptions.Single(x => x.Note == note));
 		find.CanHaveMoreNotes = false;
 		find.SearchCommand.Execute(null);
-		await Until(() => app.TopPopup == null && !selectScale.IsBusy && !selectScale.NoResults);
+		await app.WaitUntil(() => app.TopPopup == null && !selectScale.IsBusy && !selectScale.NoResults);
 		var found = selectScale.ScalesMenu.SelectMany(x => x).OfType<ScaleWithRootItem>().ToList();
 		Assert.All(found, x => Assert.Equal(3, x.Scale.Intervals.Count()));
 		var minorOnC = found.Single(x => x.Scale.Name == "Minor" && x.RootNoteName == "C");
 
 		selectScale.SelectScaleWithRootCommand.Execute(minorOnC);
-		await Until(() => app.CurrentPage is FretboardPage);
+		await app.WaitUntil(() => app.CurrentPage is FretboardPage);
 		Assert.Equal("Minor", fretboard.SelectedScaleName);
 		Assert.Equal("C", fretboard.SelectedRootNoteName);
 	}
@@ -62,7 +62,7 @@ public class ScaleTests
 		// A free user has one custom scale.
 		await Task.Delay(300);
 		selectScale.AddCustomScaleCommand.Execute(null);
-		await Until(() => app.TopPopup is UpgradePopup);
+		await app.WaitUntil(() => app.TopPopup is UpgradePopup);
 		await app.GoBackAsync(null);
 
 		await ChooseFromContextMenu(app, selectScale, custom, "Edit");
@@ -73,9 +73,9 @@ public class ScaleTests
 
 		await Task.Delay(300);
 		await ChooseFromContextMenu(app, selectScale, custom, "Remove");
-		await Until(() => app.TopPopup is ConfirmationPopup);
+		await app.WaitUntil(() => app.TopPopup is ConfirmationPopup);
 		((ConfirmationPopupViewModel)app.TopPopup.BindingContext).AcceptCommand.Execute(null);
-		await Until(() => !ScaleItems(selectScale).Any(x => x.Scale.IsCustom));
+		await app.WaitUntil(() => !ScaleItems(selectScale).Any(x => x.Scale.IsCustom));
 		Assert.Null(await scales.GetScale(custom.Scale.Id));
 	}
 
@@ -84,22 +84,20 @@ public class ScaleTests
 	{
 		var app = await TestApp.StartAsync();
 		var fretboard = (FretboardPageViewModel)app.CurrentPage.BindingContext;
-		var selectScale = await OpenSelectScalePage(app, fretboard);
-		selectScale.SelectScaleCommand.Execute(ScaleItems(selectScale).First(x => x.Scale.SystemName == "IONIAN"));
-		await Until(() => app.CurrentPage is FretboardPage);
+		Assert.Equal("Ionian (Major)", fretboard.SelectedScaleName);
 
 		var info = await OpenInformationPage(app, fretboard);
 		var second = info.ScaleDegreesInfo.ElementAt(1);
 		Assert.Equal("Dorian", second.Mode.Name);
 		var chord = second.Chords.First(x => x.Scale.Name == "Minor");
 		info.HighlightChordCommand.Execute(chord);
-		await Until(() => app.CurrentPage is FretboardPage);
+		await app.WaitUntil(() => app.CurrentPage is FretboardPage);
 		Assert.Equal($"{second.NoteName} Minor", fretboard.HighlightedChordName);
 
 		info = await OpenInformationPage(app, fretboard);
 		Assert.True(info.IsChordHighlighted);
 		info.SelectScaleCommand.Execute(info.ScaleDegreesInfo.ElementAt(1));
-		await Until(() => app.CurrentPage is FretboardPage);
+		await app.WaitUntil(() => app.CurrentPage is FretboardPage);
 		Assert.Equal("Dorian", fretboard.SelectedScaleName);
 		Assert.Null(fretboard.HighlightedChordName);
 	}
@@ -107,7 +105,7 @@ public class ScaleTests
 	static async Task<SelectScalePageViewModel> OpenSelectScalePage(TestApp app, FretboardPageViewModel fretboard)
 	{
 		fretboard.SelectScaleCommand.Execute(null);
-		await Until(() => app.CurrentPage is SelectScalePage { BindingContext: SelectScalePageViewModel { IsBusy: false } });
+		await app.WaitUntil(() => app.CurrentPage is SelectScalePage { BindingContext: SelectScalePageViewModel { IsBusy: false } });
 		return (SelectScalePageViewModel)app.CurrentPage.BindingContext;
 	}
 
@@ -115,7 +113,7 @@ public class ScaleTests
 	{
 		await Task.Delay(300);
 		selectScale.SearchCommand.Execute(null);
-		await Until(() => app.TopPopup is FindScalePopup);
+		await app.WaitUntil(() => app.TopPopup is FindScalePopup);
 		return (FindScalePopupViewModel)app.TopPopup.BindingContext;
 	}
 
@@ -123,7 +121,7 @@ public class ScaleTests
 	{
 		await Task.Delay(300);
 		fretboard.OpenInformationPageCommand.Execute(null);
-		await Until(() => app.CurrentPage is InformationPage { BindingContext: InformationPageViewModel { IsBusy: false } });
+		await app.WaitUntil(() => app.CurrentPage is InformationPage { BindingContext: InformationPageViewModel { IsBusy: false } });
 		return (InformationPageViewModel)app.CurrentPage.BindingContext;
 	}
 
@@ -132,31 +130,24 @@ public class ScaleTests
 	/// </summary>
 	static async Task<AddOrEditScalePageViewModel> EditScale(TestApp app, string name, params string[] intervals)
 	{
-		await Until(() => app.CurrentPage is AddOrEditScalePage { BindingContext: AddOrEditScalePageViewModel { IsBusy: false } });
+		await app.WaitUntil(() => app.CurrentPage is AddOrEditScalePage { BindingContext: AddOrEditScalePageViewModel { IsBusy: false } });
 		var edit = (AddOrEditScalePageViewModel)app.CurrentPage.BindingContext;
 		edit.Name = name;
 		foreach (var interval in intervals)
 			edit.SelectIntervalCommand.Execute(edit.IntervalsOptions.SelectMany(x => x).Single(x => x.Interval.Serialize() == interval));
 		edit.AcceptCommand.Execute(null);
-		await Until(() => app.CurrentPage is SelectScalePage);
+		await app.WaitUntil(() => app.CurrentPage is SelectScalePage);
 		return edit;
 	}
 
 	static async Task ChooseFromContextMenu(TestApp app, SelectScalePageViewModel selectScale, ScaleItem item, string action)
 	{
 		selectScale.OpenContextMenuCommand.Execute(item);
-		await Until(() => app.TopPopup is ActionListPopup);
+		await app.WaitUntil(() => app.TopPopup is ActionListPopup);
 		var actions = (ActionListPopupViewModel)app.TopPopup.BindingContext;
 		actions.SelectActionCommand.Execute(actions.Actions.Single(x => (string)x.Action == action));
 	}
 
 	static IEnumerable<ScaleItem> ScaleItems(SelectScalePageViewModel selectScale) =>
 		selectScale.ScalesMenu.SelectMany(x => x).OfType<ScaleItem>();
-
-	static async Task Until(Func<bool> condition)
-	{
-		for (var i = 0; i < 250 && !condition(); i++)
-			await Task.Delay(20);
-		Assert.True(condition());
-	}
 }
