@@ -15,8 +15,8 @@ partial class SeedDataService
         {
             new ScaleCategory
             {
-                Name = "Modes",
-                SystemName = "MODES",
+                Name = "Major modes",
+                SystemName = "MAJOR MODES",
                 IsSystem = true,
                 Scales = new List<ScaleInfo>
                 {
@@ -31,8 +31,8 @@ partial class SeedDataService
             },
             new ScaleCategory
             {
-                Name = "Scales",
-                SystemName = "SCALES",
+                Name = "Miscellaneous",
+                SystemName = "MISCELLANEOUS",
                 IsSystem = true,
                 Scales = new List<ScaleInfo>
                 {
@@ -45,8 +45,8 @@ partial class SeedDataService
             },
             new ScaleCategory
             {
-                Name = "Chords",
-                SystemName = "CHORDS",
+                Name = "Triads",
+                SystemName = "TRIADS",
                 IsSystem = true,
                 Scales = new List<ScaleInfo>
                 {
@@ -56,6 +56,15 @@ partial class SeedDataService
                     ToScale("1 3 #5", "Augmented", "AUGMENTED"),
                     ToScale("1 2 5", "Sus2", "SUS2"),
                     ToScale("1 4 5", "Sus4", "SUS4"),
+                }
+            },
+            new ScaleCategory
+            {
+                Name = "7th chords",
+                SystemName = "7TH CHORDS",
+                IsSystem = true,
+                Scales = new List<ScaleInfo>
+                {
                     ToScale("1 3 5 7", "Major 7th", "MAJOR 7TH"),
                     ToScale("1 3 5 b7", "Dominant 7th", "DOMINANT 7TH"),
                     ToScale("1 b3 5 b7", "Minor 7th", "MINOR 7TH"),

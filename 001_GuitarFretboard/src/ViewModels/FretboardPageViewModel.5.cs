@@ -18,7 +18,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using GuitarFretboard.Miscellaneous;
 using Microsoft.Maui.Controls;
-using NavigationMode = GuitarFretboard.Services.Navigation.NavigationMode;
 using ICSharpCode.SharpZipLib.Zip;
 using Microsoft.Extensions.DependencyInjection;
 using IDispatcher = Microsoft.Maui.Dispatching.IDispatcher;

@@ -10,7 +10,6 @@ using GuitarFretboard.Models;
 using GuitarFretboard.Services;
 using GuitarFretboard.Services.Navigation;
 using MenuItem = GuitarFretboard.Models.MenuItem;
-using NavigationMode = GuitarFretboard.Services.Navigation.NavigationMode;
 
 namespace GuitarFretboard.ViewModels
 {

@@ -23,7 +23,6 @@ using AndroidX.Core.Graphics;
 using Application = Microsoft.Maui.Controls.Application;
 using Button = Microsoft.Maui.Controls.Button;
 using Color = Microsoft.Maui.Graphics.Color;
-using NavigationMode = GuitarFretboard.Services.Navigation.NavigationMode;
 using Point = Microsoft.Maui.Graphics.Point;
 using Task = System.Threading.Tasks.Task;
 using DateTime = System.DateTime;
