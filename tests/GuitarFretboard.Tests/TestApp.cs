@@ -41,6 +41,10 @@ internal sealed class TestApp
         await OneAppAtATime.WaitAsync();
         try
         {
+            // The app's continuations run on the pool, as they do on the device, not on the test runner's context.
+            SynchronizationContext.SetSynchronizationContext(null);
+            // The previous start's database connection is closed before its file goes.
+            SQLite.SQLiteAsyncConnection.ResetPool();
             if (!keepData && Directory.Exists(DataDirectory))
                 Directory.Delete(DataDirectory, true);
 
