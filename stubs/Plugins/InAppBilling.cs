@@ -17,6 +17,7 @@ public enum PurchaseState
 public enum PurchaseError
 {
 	UserCancelled,
+	BillingUnavailable,
 }
 
 public class InAppBillingProduct
@@ -86,12 +87,12 @@ public class InAppBillingImplementation : IInAppBilling
 			LocalizedPrice = itemType == ItemType.Subscription ? "$1.99" : "$9.99",
 		}));
 
-	/// <summary>The user does not complete a purchase: UserCancelled, unless a test set the product as owned.</summary>
+	/// <summary>A purchase does not go through (no billing service here), unless a test set the product as owned.</summary>
 	public Task<InAppBillingPurchase> PurchaseAsync(string productId, ItemType itemType)
 	{
 		var owned = _owned.FirstOrDefault(x => x.Purchase.ProductId == productId && x.ItemType == itemType).Purchase;
 		return owned is null
-			? Task.FromException<InAppBillingPurchase>(new InAppBillingPurchaseException(PurchaseError.UserCancelled))
+			? Task.FromException<InAppBillingPurchase>(new InAppBillingPurchaseException(PurchaseError.BillingUnavailable))
 			: Task.FromResult(owned);
 	}
 
