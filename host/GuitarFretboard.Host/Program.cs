@@ -7,7 +7,7 @@ using SkiaSharp;
 
 // The device: its data folder (the first argument) holds the app's files and preferences between starts.
 var dataDirectory = Path.GetFullPath(args.Length > 0 ? args[0] : "run");
-GuitarFretboard.Stubs.Device.Install(dataDirectory, "1.0.5");
+GuitarFretboard.Stubs.Device.Install(dataDirectory, "1.0.6");
 
 // What Android does when the app is launched: create the application, then the main activity.
 var application = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);

@@ -36,7 +36,7 @@ internal sealed class TestApp
     }
 
     /// <summary>Starts the app; keepData keeps the folder of the previous start, as a second start of the device would.</summary>
-    public static async Task<TestApp> StartAsync(bool keepData = false)
+    public static async Task<TestApp> StartAsync(bool keepData = false, string appVersion = "1.0.6", bool untilFretboard = true)
     {
         await OneAppAtATime.WaitAsync();
         try
@@ -48,7 +48,7 @@ internal sealed class TestApp
             if (!keepData && Directory.Exists(DataDirectory))
                 Directory.Delete(DataDirectory, true);
 
-            Stubs.Device.Install(DataDirectory, "1.0.5");
+            Stubs.Device.Install(DataDirectory, appVersion);
             lock (SoundPool.Plays)
                 SoundPool.Plays.Clear();
 
@@ -59,7 +59,8 @@ internal sealed class TestApp
             activity.PerformResume();
 
             var app = new TestApp { Services = IPlatformApplication.Current.Services, Activity = activity };
-            await app.WaitUntil(() => app.CurrentPage is FretboardPage && app.CurrentPage.BindingContext is ViewModels.FretboardPageViewModel { IsBusy: false });
+            if (untilFretboard)
+                await app.WaitUntil(() => app.CurrentPage is FretboardPage && app.CurrentPage.BindingContext is ViewModels.FretboardPageViewModel { IsBusy: false });
             return app;
         }
         finally
@@ -92,6 +93,14 @@ internal sealed class TestApp
                 throw new TimeoutException($"Waited in vain; the page on top is {CurrentPage?.GetType().Name}.");
             await Task.Delay(20);
         }
+    }
+
+    /// <summary>Runs a command whose work waits on a popup, and returns when that popup is on top.</summary>
+    public async Task<TPopup> RunUntilPopup<TPopup>(System.Windows.Input.ICommand command, object parameter = null) where TPopup : PopupPage
+    {
+        command.Execute(parameter);
+        await WaitUntil(() => TopPopup is TPopup);
+        return (TPopup)TopPopup;
     }
 
     public T ViewModel<T>() where T : class => (TopPopup?.BindingContext as T) ?? (CurrentPage.BindingContext as T);

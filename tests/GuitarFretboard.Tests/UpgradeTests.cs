@@ -1,0 +1,97 @@
+using Android.Content;
+using GuitarFretboard.Models;
+using GuitarFretboard.Pages;
+using GuitarFretboard.Pages.Popups;
+using GuitarFretboard.ViewModels;
+using GuitarFretboard.ViewModels.Popups;
+using Plugin.InAppBilling;
+
+namespace GuitarFretboard.Tests;
+
+/// <summary>Upgrade and purchases on the billing stand-in (unpaid), rate, email, what's new.</summary>
+public class UpgradeTests
+{
+    [Fact]
+    public async Task A_purchase_does_not_go_through_and_the_app_says_so_and_stays_free()
+    {
+        var app = await TestApp.StartAsync();
+        await app.NavigateAsync("UpgradePopup");
+        app.ViewModel<UpgradePopupViewModel>().AcceptCommand.Execute(null);
+        await app.WaitUntil(() => app.CurrentPage is UpgradePage && !app.ViewModel<UpgradePageViewModel>().IsBusy);
+
+        var message = await app.RunUntilPopup<MessagePopup>(app.ViewModel<UpgradePageViewModel>().BuyCommand);
+
+        Assert.Equal("Error", ((MessagePopupViewModel)message.BindingContext).Title);
+        Assert.False(app.Settings.IsPro);
+    }
+
+    [Fact]
+    public async Task Restore_finds_nothing_until_the_store_reports_a_purchase_then_Pro_unlocks()
+    {
+        var app = await TestApp.StartAsync();
+        await app.NavigateAsync("UpgradePage");
+        await app.WaitUntil(() => !app.ViewModel<UpgradePageViewModel>().IsBusy);
+
+        var message = await app.RunUntilPopup<MessagePopup>(app.ViewModel<UpgradePageViewModel>().RestorePurchasesCommand);
+        Assert.Equal("You haven't bought Pro version of the app", ((MessagePopupViewModel)message.BindingContext).Message);
+        await app.GoBackAsync();
+
+        ((InAppBillingImplementation)CrossInAppBilling.Current).SetOwnedPurchaseForTest(new InAppBillingPurchase
+        {
+            ProductId = "normelin.guitarfretboard.forever",
+            State = PurchaseState.Purchased,
+            TransactionIdentifier = "test",
+            TransactionDateUtc = DateTime.UtcNow,
+            PurchaseToken = "token",
+            IsAcknowledged = true
+        }, ItemType.InAppPurchase);
+        try
+        {
+            await app.RunUntilPopup<UpgradedPopup>(app.ViewModel<UpgradePageViewModel>().RestorePurchasesCommand);
+            Assert.True(app.Settings.IsPro);
+        }
+        finally
+        {
+            ((InAppBillingImplementation)CrossInAppBilling.Current).ClearOwnedPurchasesForTest();
+        }
+    }
+
+    [Fact]
+    public async Task Rate_opens_the_store_page_of_the_app()
+    {
+        var app = await TestApp.StartAsync();
+        lock (Context.StartedActivities)
+            Context.StartedActivities.Clear();
+
+        app.ViewModel<FretboardPageViewModel>().MenuItemSelectedCommand.Execute(app.ViewModel<FretboardPageViewModel>().MenuItems.Single(x => x.Action == MenuAction.RateApp));
+        await TestApp.Settle();
+
+        lock (Context.StartedActivities)
+            Assert.Contains(Context.StartedActivities, x => x.Data.ToString().Contains(Stubs.Device.PackageName));
+    }
+
+    [Fact]
+    public async Task Report_a_bug_composes_an_email_after_the_confirmation()
+    {
+        var app = await TestApp.StartAsync();
+        Stubs.Device.Emails.Clear();
+        var vm = app.ViewModel<FretboardPageViewModel>();
+
+        var confirmation = await app.RunUntilPopup<FullScreenConfirmationPopup>(vm.MenuItemSelectedCommand, vm.MenuItems.Single(x => x.Action == MenuAction.ReportBug));
+        ((ConfirmationPopupViewModel)confirmation.BindingContext).DeclineCommand.Execute(null);
+        await app.WaitUntil(() => Stubs.Device.Emails.Count == 1);
+
+        Assert.StartsWith("BUG", Stubs.Device.Emails[0].Subject);
+    }
+
+    [Fact]
+    public async Task Whats_new_shows_after_an_update()
+    {
+        await TestApp.StartAsync(appVersion: "1.0.4");
+        var updated = await TestApp.StartAsync(keepData: true, appVersion: "1.0.6", untilFretboard: false);
+
+        await updated.WaitUntil(() => updated.TopPopup is TextSectionsPopup);
+
+        Assert.Contains(((TextSectionsPopupViewModel)updated.TopPopup.BindingContext).TextSections, x => x.Name == "Version 1.0.6");
+    }
+}
