@@ -19,6 +19,15 @@ public class SKCanvasView : View, ISKCanvasViewController
 
 	public bool EnableTouchEvents { get; set; }
 
+	public SKCanvasView()
+	{
+		// As on Android, the view has a handler with a platform view, which platform behaviors hook into.
+		Handler = new SKCanvasViewHandler();
+	}
+
+	/// <summary>The Android view behind the canvas (stand-in only), e.g. to dispatch touches.</summary>
+	public Android.Views.View PlatformView => (Android.Views.View)Handler.PlatformView;
+
 	/// <summary>
 	/// The drawn surface (stand-in only), e.g. for LastImage.Encode(SKEncodedImageFormat.Png, 100). Reading it first draws
 	/// when the view has a size and was invalidated since, as Android draws on its next frame; null before any draw.
@@ -71,4 +80,13 @@ public class SKCanvasView : View, ISKCanvasViewController
 		_ = LastImage;
 		OnTouch(e);
 	}
+}
+
+public class SKCanvasViewHandler : Microsoft.Maui.Handlers.ViewHandler<SKCanvasView, Android.Views.View>
+{
+	public SKCanvasViewHandler() : base(Microsoft.Maui.Handlers.ViewHandler.ViewMapper)
+	{
+	}
+
+	protected override Android.Views.View CreatePlatformView() => new(Microsoft.Maui.ApplicationModel.Platform.AppContext);
 }
