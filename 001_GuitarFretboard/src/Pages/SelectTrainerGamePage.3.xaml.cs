@@ -1,13 +1,11 @@
-using GuitarFretboard.Pages.Trainers;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
 namespace GuitarFretboard.Pages;
 
-[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class SelectTrainerGamePage : BasePage
 {
 	/// <summary>
-	/// Page for choosing a fretboard trainer game; layout comes from its compiled XAML.
+	/// Page for choosing a fretboard trainer game; layout is built in code (InitializeComponent).
 	/// </summary>
 	public SelectTrainerGamePage()
 	{

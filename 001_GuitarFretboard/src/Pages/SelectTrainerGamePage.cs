@@ -45,7 +45,7 @@ public partial class SelectTrainerGamePage : BasePage
         // Span must be at least 1, so MaxNoteNameNumberOfOptions has to resolve to a positive
         // count before this layout is used.
         notesItemsLayout.SetBinding(GridItemsLayout.SpanProperty, nameof(SelectTrainerGamePageViewModel.MaxNoteNameNumberOfOptions));
-        var notesCollectionView = new CollectionView { ItemsLayout = notesItemsLayout };
+        var notesCollectionView = new CollectionView { ItemsLayout = notesItemsLayout, ItemTemplate = OptionTemplate(nameof(SelectTrainerGamePageViewModel.SelectNoteCommand)) };
         notesCollectionView.SetBinding(ItemsView.ItemsSourceProperty, nameof(SelectTrainerGamePageViewModel.NoteOptions), BindingMode.TwoWay);
         notesLayout.Children.Add(notesCollectionView);
         var resetNotesButton = new Button();
@@ -75,7 +75,7 @@ public partial class SelectTrainerGamePage : BasePage
         var intervalsItemsLayout = new GridItemsLayout(ItemsLayoutOrientation.Vertical);
         // Same rule as the notes grid: MaxIntervalsNameNumberOfOptions must stay at or above 1.
         intervalsItemsLayout.SetBinding(GridItemsLayout.SpanProperty, nameof(SelectTrainerGamePageViewModel.MaxIntervalsNameNumberOfOptions));
-        var intervalsCollectionView = new CollectionView { ItemsLayout = intervalsItemsLayout };
+        var intervalsCollectionView = new CollectionView { ItemsLayout = intervalsItemsLayout, ItemTemplate = OptionTemplate(nameof(SelectTrainerGamePageViewModel.SelectIntervalCommand)) };
         intervalsCollectionView.SetBinding(ItemsView.ItemsSourceProperty, nameof(SelectTrainerGamePageViewModel.IntervalsOptions), BindingMode.TwoWay);
         intervalsLayout.Children.Add(intervalsCollectionView);
         var resetIntervalsButton = new Button();
@@ -98,7 +98,7 @@ public partial class SelectTrainerGamePage : BasePage
         var intervalsExclusiveByOffsetItemsLayout = new GridItemsLayout(ItemsLayoutOrientation.Vertical);
         // Same rule: MaxIntervalsExclusiveByOffsetOptions must stay at or above 1.
         intervalsExclusiveByOffsetItemsLayout.SetBinding(GridItemsLayout.SpanProperty, nameof(SelectTrainerGamePageViewModel.MaxIntervalsExclusiveByOffsetOptions));
-        var intervalsExclusiveByOffsetCollectionView = new CollectionView { ItemsLayout = intervalsExclusiveByOffsetItemsLayout };
+        var intervalsExclusiveByOffsetCollectionView = new CollectionView { ItemsLayout = intervalsExclusiveByOffsetItemsLayout, ItemTemplate = OptionTemplate(nameof(SelectTrainerGamePageViewModel.SelectIntervalExclusiveByOffsetCommand)) };
         intervalsExclusiveByOffsetCollectionView.SetBinding(ItemsView.ItemsSourceProperty, nameof(SelectTrainerGamePageViewModel.IntervalsExclusiveByOffsetOptions), BindingMode.TwoWay);
         intervalsExclusiveByOffsetLayout.Children.Add(intervalsExclusiveByOffsetCollectionView);
         layout.Children.Add(intervalsExclusiveByOffsetLayout);

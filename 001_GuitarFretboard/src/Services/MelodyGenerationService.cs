@@ -448,7 +448,7 @@ namespace GuitarFretboard.Services
 
                 if (note != null)
                 {
-                    var info = $"{subdivStr + (note.Note.Note.Serialize() + note.Note.Octave).FillLengthWithCharacter(3)}|{note.ChordRoot.Serialize().FillLengthWithCharacter(2)}|{note.ChordName.FillLengthWithCharacter(20)}|{note.IntervalFromRoot.Serialize().FillLengthWithCharacter(2, endWith: true)}|{note.IntervalFromChordRoot.Serialize().FillLengthWithCharacter(2, endWith: true)}|{note.Random.ToString().FillLengthWithCharacter(5)}|{(note.Direction ? "+" : "-") + note.IntervalFromPreviousNote.Serialize().FillLengthWithCharacter(2, endWith: true)}".FillLengthWithCharacter(55);
+                    var info = $"{subdivStr + (note.Note.Note.Serialize() + note.Note.Octave).FillLengthWithCharacter(3)}|{note.ChordRoot.Serialize().FillLengthWithCharacter(2)}|{note.ChordName.FillLengthWithCharacter(20)}|{note.IntervalFromRoot.Serialize().FillLengthWithCharacter(2, prepend: true)}|{note.IntervalFromChordRoot.Serialize().FillLengthWithCharacter(2, prepend: true)}|{note.Random.ToString().FillLengthWithCharacter(5)}|{(note.Direction ? "+" : "-") + note.IntervalFromPreviousNote.Serialize().FillLengthWithCharacter(2, prepend: true)}".FillLengthWithCharacter(55);
                     var rangeStr = NoteOnScale(options.NoteRangeStart, options.NoteRangeEnd, note.Note);
                     var br = $" {note.Bias}";
                     var line = info + rangeStr + br;

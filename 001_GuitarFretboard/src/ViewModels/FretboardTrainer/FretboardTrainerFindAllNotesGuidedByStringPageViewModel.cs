@@ -51,7 +51,7 @@ class FretboardTrainerFindAllNotesGuidedByStringPageViewModel : FretboardTrainer
     
     public override void OnNavigatedTo(NavigationParameters parameters)
     {
-        if (parameters.NavigationMode == NavigationMode.Back)
+        if (parameters.NavigationMode == NavigationMode.New)
         {
             if (parameters.TryGetValue(
                     "showWrongAnswerOnTheFretboard",

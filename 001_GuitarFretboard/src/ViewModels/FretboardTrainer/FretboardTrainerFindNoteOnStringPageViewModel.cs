@@ -35,9 +35,8 @@ class FretboardTrainerFindNoteOnStringPageViewModel : FretboardTrainerNoteBaseVi
     #region Overrides
 
     public override void OnNavigatedTo(NavigationParameters parameters) {
-        // The setting is read only when returning to this page. Otherwise the earlier value stays,
-        // and it starts as false, so wrong taps show "X".
-        if (parameters.NavigationMode == NavigationMode.Back) {
+        // The setting is read on a fresh navigation. It starts as false, so wrong taps show "X".
+        if (parameters.NavigationMode == NavigationMode.New) {
             if (parameters.TryGetValue("showWrongAnswerOnTheFretboard", out bool showWrongAnswerOnTheFretboard))
                 this._showWrongAnswerOnTheFretboard = showWrongAnswerOnTheFretboard;
         }

@@ -53,9 +53,8 @@ class FretboardTrainerFindNotePageViewModel : FretboardTrainerNoteBaseViewModel
 
     public override void OnNavigatedTo(NavigationParameters parameters)
     {
-        // Options are read only when coming back to this page, so a fresh navigation keeps the
-        // previous value of the flag.
-        if (parameters.NavigationMode == NavigationMode.Back)
+        // Options are read on a fresh navigation; coming back keeps the value.
+        if (parameters.NavigationMode == NavigationMode.New)
         {
             if (parameters.TryGetValue("showWrongAnswerOnTheFretboard", out bool showWrongAnswerOnTheFretboard))
             {

@@ -59,15 +59,14 @@ class FretboardTrainerFindScaleIntervalsPageViewModel : FretboardTrainerBaseView
 
     public override void OnNavigatedTo(NavigationParameters parameters)
     {
-        if (parameters.NavigationMode == NavigationMode.Back)
+        if (parameters.NavigationMode == NavigationMode.New)
         {
             if (parameters.TryGetValue("showWrongAnswerOnTheFretboard", out bool showWrongAnswerOnTheFretboard))
             {
                 _showWrongAnswerOnTheFretboard = showWrongAnswerOnTheFretboard;
             }
 
-            // Scale and key are set only when both parameters are present; otherwise the earlier
-            // scale is kept, and on a first visit the fields stay null.
+            // Scale and key are set only when both parameters are present.
             if (parameters.TryGetValue("scale", out ScaleInfo scaleInfo) && parameters.TryGetValue("scaleKey", out NoteWithEnharmonic root))
             {
                 _root = root;

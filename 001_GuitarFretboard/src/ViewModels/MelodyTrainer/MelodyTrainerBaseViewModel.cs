@@ -7,6 +7,7 @@ using static GuitarFretboard.Services.MelodyGenerationService;
 using GuitarFretboard.Services.Navigation;
 using GuitarFretboard.Services.Timer;
 using GuitarFretboard.Services.Timers;
+using ITimer = GuitarFretboard.Services.Timers.ITimer;
 using static System.Math;
 
 namespace GuitarFretboard.ViewModels.MelodyTrainer
@@ -410,6 +411,14 @@ namespace GuitarFretboard.ViewModels.MelodyTrainer
             _answerPool = GetAnswerPool().ToList();
             InitializePoolLabels(_answerPool);
             InitializeAnswers(Intervals.Select(x => x.ToOffset()).ToList(), _maxAnswerOptions);
+
+            // The first opening on a new day grants that day's demo melodies; InitializeGame
+            // and Next melody use them up.
+            if (_settingsService.MelodyTrainerLastDateDemoMelodiesGranted < DateTime.Today)
+            {
+                _settingsService.MelodyTrainerNumberOfDemoMelodiesLeft = AppConstants.NumberOfDemoTrainerMelodiesPerDay;
+                _settingsService.MelodyTrainerLastDateDemoMelodiesGranted = DateTime.Today;
+            }
 
             await InitializeGame();
         }

@@ -1,0 +1,8 @@
+namespace GuitarFretboard.Pages.EarTrainer;
+
+class EarTrainerIdentifyIntervalPage : EarTrainerBasePage
+{
+    public EarTrainerIdentifyIntervalPage()
+    {
+    }
+}

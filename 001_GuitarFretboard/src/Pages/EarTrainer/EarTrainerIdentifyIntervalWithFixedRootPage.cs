@@ -1,0 +1,8 @@
+namespace GuitarFretboard.Pages.EarTrainer;
+
+class EarTrainerIdentifyIntervalWithFixedRootPage : EarTrainerBasePage
+{
+    public EarTrainerIdentifyIntervalWithFixedRootPage()
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace GuitarFretboard.Pages.EarTrainer;
+
+class EarTrainerIdentifyNotePage : EarTrainerBasePage
+{
+    public EarTrainerIdentifyNotePage()
+    {
+    }
+}

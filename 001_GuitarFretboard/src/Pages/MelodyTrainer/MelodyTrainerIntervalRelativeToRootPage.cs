@@ -1,0 +1,8 @@
+namespace GuitarFretboard.Pages.MelodyTrainer;
+
+class MelodyTrainerIntervalRelativeToRootPage : MelodyTrainerBasePage
+{
+    public MelodyTrainerIntervalRelativeToRootPage()
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace GuitarFretboard.Pages.MelodyTrainer;
+
+class MelodyTrainerNotesPage : MelodyTrainerBasePage
+{
+    public MelodyTrainerNotesPage()
+    {
+    }
+}
