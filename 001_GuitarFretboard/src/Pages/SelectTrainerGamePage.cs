@@ -21,14 +21,14 @@ public partial class SelectTrainerGamePage : BasePage
         // The two direction radio buttons share one parent layout, which makes them one implicit
         // group: checking one clears the other. The tap command and the two-way IsChecked binding
         // both reach the view model.
-        var intervalDescendingRadioButton = new RadioButton();
+        var intervalDescendingRadioButton = new RadioButton { Content = "Descending" };
         var intervalDescendingTap = new TapGestureRecognizer();
         intervalDescendingTap.SetBinding(TapGestureRecognizer.CommandProperty, nameof(SelectTrainerGamePageViewModel.SelectIntervalDescendingCommand));
         intervalDescendingRadioButton.GestureRecognizers.Add(intervalDescendingTap);
         intervalDescendingRadioButton.SetBinding(RadioButton.IsCheckedProperty, nameof(SelectTrainerGamePageViewModel.IsIntervalDescending), BindingMode.TwoWay);
         intervalDirectionLayout.Children.Add(intervalDescendingRadioButton);
 
-        var intervalAscendingAndDescendingRadioButton = new RadioButton();
+        var intervalAscendingAndDescendingRadioButton = new RadioButton { Content = "Ascending and descending" };
         var intervalAscendingAndDescendingTap = new TapGestureRecognizer();
         intervalAscendingAndDescendingTap.SetBinding(TapGestureRecognizer.CommandProperty, nameof(SelectTrainerGamePageViewModel.SelectIntervalAscendingAndDescendingCommand));
         intervalAscendingAndDescendingRadioButton.GestureRecognizers.Add(intervalAscendingAndDescendingTap);
@@ -48,7 +48,7 @@ public partial class SelectTrainerGamePage : BasePage
         var notesCollectionView = new CollectionView { ItemsLayout = notesItemsLayout, ItemTemplate = OptionTemplate(nameof(SelectTrainerGamePageViewModel.SelectNoteCommand)) };
         notesCollectionView.SetBinding(ItemsView.ItemsSourceProperty, nameof(SelectTrainerGamePageViewModel.NoteOptions), BindingMode.TwoWay);
         notesLayout.Children.Add(notesCollectionView);
-        var resetNotesButton = new Button();
+        var resetNotesButton = new Button { Text = "Reset notes" };
         resetNotesButton.SetBinding(Button.CommandProperty, nameof(SelectTrainerGamePageViewModel.ResetNoteSelectionCommand));
         notesLayout.Children.Add(resetNotesButton);
         layout.Children.Add(notesLayout);
@@ -78,17 +78,17 @@ public partial class SelectTrainerGamePage : BasePage
         var intervalsCollectionView = new CollectionView { ItemsLayout = intervalsItemsLayout, ItemTemplate = OptionTemplate(nameof(SelectTrainerGamePageViewModel.SelectIntervalCommand)) };
         intervalsCollectionView.SetBinding(ItemsView.ItemsSourceProperty, nameof(SelectTrainerGamePageViewModel.IntervalsOptions), BindingMode.TwoWay);
         intervalsLayout.Children.Add(intervalsCollectionView);
-        var resetIntervalsButton = new Button();
+        var resetIntervalsButton = new Button { Text = "Reset intervals" };
         resetIntervalsButton.SetBinding(Button.CommandProperty, nameof(SelectTrainerGamePageViewModel.ResetIntervalSelectionCommand));
         intervalsLayout.Children.Add(resetIntervalsButton);
         layout.Children.Add(intervalsLayout);
 
         var intervalsExclusiveByOffsetLayout = new VerticalStackLayout();
         intervalsExclusiveByOffsetLayout.SetBinding(VisualElement.IsVisibleProperty, nameof(SelectTrainerGamePageViewModel.GameHasIntervalsExclusiveByOffsetSelection));
-        var majorScaleButton = new Button();
+        var majorScaleButton = new Button { Text = "Major" };
         majorScaleButton.SetBinding(Button.CommandProperty, nameof(SelectTrainerGamePageViewModel.SelectMajorScaleIntervalsExclusiveByOffsetCommand));
         intervalsExclusiveByOffsetLayout.Children.Add(majorScaleButton);
-        var minorScaleButton = new Button();
+        var minorScaleButton = new Button { Text = "Minor" };
         minorScaleButton.SetBinding(Button.CommandProperty, nameof(SelectTrainerGamePageViewModel.SelectMinorScaleIntervalsExclusiveByOffsetCommand));
         intervalsExclusiveByOffsetLayout.Children.Add(minorScaleButton);
         var melodyScaleButton = new Button();

@@ -56,7 +56,6 @@ public partial class SelectTrainerGamePage : BasePage
 
         var intervalAscendingRadioButton = new RadioButton { Content = "Ascending" };
         intervalAscendingRadioButton.SetBinding(RadioButton.IsCheckedProperty, nameof(SelectTrainerGamePageViewModel.IsIntervalAscending), BindingMode.TwoWay);
-        intervalAscendingRadioButton.SetBinding(IsVisibleProperty, nameof(SelectTrainerGamePageViewModel.GameHasIntervalsSelection));
 
         var close = new Button { Text = "Close", HorizontalOptions = LayoutOptions.End };
         close.SetBinding(Button.CommandProperty, nameof(SelectTrainerGamePageViewModel.CloseCommand));

@@ -266,7 +266,7 @@ internal class SelectTrainerGamePageViewModel : BaseViewModel
         SelectedGame = TrainerGameCategories.SelectMany(x => x.Games).First(x => x.Type == _settingsService.SelectedTrainerGameType);
 
         NumberOfStrings = (await _tuningService.GetTuning(_settingsService.SelectedTuningId)).StringNotes.Count();
-        Scale = await _scaleService.GetScale(_settingsService.TrainerScaleId) ?? await _scaleService.GetScale(_settingsService.SelectedScaleId);
+        Scale = await _scaleService.GetScale(_settingsService.TrainerScaleId) ?? await _scaleService.GetScaleBySystemName("IONIAN");
     }
 
     private bool IsGame(params TrainerGameType[] types) => SelectedGame != null && types.Contains(SelectedGame.Type);
