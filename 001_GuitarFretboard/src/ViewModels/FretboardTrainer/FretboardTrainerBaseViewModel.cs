@@ -12,7 +12,6 @@ using GuitarFretboard.Services;
 using GuitarFretboard.Services.Navigation;
 using GuitarFretboard.Services.Timer;
 using GuitarFretboard.Services.Timers;
-using ITimer = GuitarFretboard.Services.Timers.ITimer;
 
 namespace GuitarFretboard.ViewModels.FretboardTrainer;
 

@@ -7,7 +7,6 @@ using static GuitarFretboard.Services.MelodyGenerationService;
 using GuitarFretboard.Services.Navigation;
 using GuitarFretboard.Services.Timer;
 using GuitarFretboard.Services.Timers;
-using ITimer = GuitarFretboard.Services.Timers.ITimer;
 using static System.Math;
 
 namespace GuitarFretboard.ViewModels.MelodyTrainer
