@@ -21,8 +21,7 @@ internal static class Trainers
     public static async Task<TestApp> StartGameAsync(TrainerGameType type, Func<SelectTrainerGamePageViewModel, Task> chooseOptions, bool isPro = false)
     {
         var app = await TestApp.StartAsync();
-        if (isPro)
-            app.Settings.IsPro = true;
+        app.Settings.IsPro = isPro;
         await app.NavigateAsync("SelectTrainerGamePage");
         var hub = app.ViewModel<SelectTrainerGamePageViewModel>();
         hub.SelectGameCommand.Execute(hub.TrainerGameCategories.SelectMany(x => x.Games).Single(x => x.Type == type));
@@ -196,6 +195,7 @@ public class FretboardTrainerTests
     public async Task ProGameIsLockedForAFreeUser()
     {
         var app = await TestApp.StartAsync();
+        app.Settings.IsPro = false;
         await app.NavigateAsync("SelectTrainerGamePage");
         var hub = app.ViewModel<SelectTrainerGamePageViewModel>();
         var selected = hub.SelectedGame;

@@ -20,7 +20,10 @@ public class MelodyTrainerTests
         {
             hub.SelectMajorScaleIntervalsExclusiveByOffsetCommand.Execute(null);
             hub.NumberOfNotes = 4;
-            IPlatformApplication.Current.Services.GetRequiredService<Services.ISettingsService>().IsMelodyTrainerReplayEnabled = false;
+            var settings = IPlatformApplication.Current.Services.GetRequiredService<Services.ISettingsService>();
+            settings.IsMelodyTrainerReplayEnabled = false;
+            // The demo melodies were last granted yesterday.
+            settings.MelodyTrainerLastDateDemoMelodiesGranted = DateTime.Today.AddDays(-1);
         }, isPro);
         var game = app.ViewModel<MelodyTrainerBaseViewModel>();
         await app.WaitUntil(() => game.Questions?.All(x => x.Note != null) == true);
