@@ -411,6 +411,14 @@ namespace GuitarFretboard.ViewModels.MelodyTrainer
             InitializePoolLabels(_answerPool);
             InitializeAnswers(Intervals.Select(x => x.ToOffset()).ToList(), _maxAnswerOptions);
 
+            // The first opening on a new day grants that day's demo melodies; InitializeGame
+            // and Next melody use them up.
+            if (_settingsService.MelodyTrainerLastDateDemoMelodiesGranted < DateTime.Today)
+            {
+                _settingsService.MelodyTrainerNumberOfDemoMelodiesLeft = AppConstants.NumberOfDemoTrainerMelodiesPerDay;
+                _settingsService.MelodyTrainerLastDateDemoMelodiesGranted = DateTime.Today;
+            }
+
             await InitializeGame();
         }
 
