@@ -36,6 +36,7 @@ public static class Device
 		Directory.CreateDirectory(Path.Combine(DataDirectory, "files"));
 		Directory.CreateDirectory(Path.Combine(DataDirectory, "cache"));
 
+		SharedPreferencesFile.ForgetAll();
 		var preferences = new StubPreferences();
 		var appInfo = new StubAppInfo(appVersion, appBuild);
 		var versionTrackingType = typeof(VersionTracking).Assembly.GetType("Microsoft.Maui.ApplicationModel.VersionTrackingImplementation");

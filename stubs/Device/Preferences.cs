@@ -33,6 +33,13 @@ internal class SharedPreferencesFile : ISharedPreferences
 		return file;
 	}
 
+	/// <summary>A new device install reads the files afresh.</summary>
+	public static void ForgetAll()
+	{
+		lock (_files)
+			_files.Clear();
+	}
+
 	public IDictionary<string, object> All
 	{
 		get { lock (_values) return new Dictionary<string, object>(_values); }

@@ -29,7 +29,7 @@ public class CoreTests
         var key = "Eb".ToNoteWithEnharmonic();
         var notes = key.GetNotesForIntervals("1 2 b3 4 5 b6 b7".DeserializeIntervalsWithEnharmonics());
 
-        Assert.Equal("Eb F Gb Ab Bb Cb Db", string.Join(" ", notes.Select(NotesType.English.GetNameForNote)));
+        Assert.Equal("Eb F Gb Ab Bb Cb Db", string.Join(" ", notes.Select(x => NotesType.English.GetNameForNote(x))));
         Assert.Equal("E# / F / Gbb", NotesType.English.GetNameForNoteWithEnharmonicEquivalents("F".ToNoteWithEnharmonic()));
     }
 
