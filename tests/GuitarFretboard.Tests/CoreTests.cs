@@ -29,8 +29,8 @@ public class CoreTests
         var key = "Eb".ToNoteWithEnharmonic();
         var notes = key.GetNotesForIntervals("1 2 b3 4 5 b6 b7".DeserializeIntervalsWithEnharmonics());
 
-        Assert.Equal("Eb F Gb Ab Bb Cb Db", string.Join(" ", notes.Select(x => NotesType.English.GetNameForNote(x))));
-        Assert.Equal("E# / F / Gbb", NotesType.English.GetNameForNoteWithEnharmonicEquivalents("F".ToNoteWithEnharmonic()));
+        Assert.Equal("E♭ F G♭ A♭ B♭ C♭ D♭", string.Join(" ", notes.Select(x => NotesType.English.GetNameForNote(x))));
+        Assert.Equal("F / E♯", NotesType.English.GetNameForNoteWithEnharmonicEquivalents("F".ToNoteWithEnharmonic()));
     }
 
     [Fact]
@@ -38,7 +38,7 @@ public class CoreTests
     {
         var minorThird = "b3".ToIntervalWithEnharmonic();
 
-        Assert.Equal("b3", IntervalsType.Numbers.GetNameForInterval(minorThird));
+        Assert.Equal("♭3", IntervalsType.Numbers.GetNameForInterval(minorThird));
         Assert.Equal("m3", IntervalsType.English.GetNameForInterval(minorThird));
         Assert.Throws<NotSupportedException>(() => IntervalsType.English.GetNameForInterval("bb1".ToIntervalWithEnharmonic()));
     }
