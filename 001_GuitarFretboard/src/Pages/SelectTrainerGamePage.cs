@@ -21,14 +21,14 @@ public partial class SelectTrainerGamePage : BasePage
         // The two direction radio buttons share one parent layout, which makes them one implicit
         // group: checking one clears the other. The tap command and the two-way IsChecked binding
         // both reach the view model.
-        var intervalDescendingRadioButton = new RadioButton();
+        var intervalDescendingRadioButton = new RadioButton { Content = "Descending" };
         var intervalDescendingTap = new TapGestureRecognizer();
         intervalDescendingTap.SetBinding(TapGestureRecognizer.CommandProperty, nameof(SelectTrainerGamePageViewModel.SelectIntervalDescendingCommand));
         intervalDescendingRadioButton.GestureRecognizers.Add(intervalDescendingTap);
         intervalDescendingRadioButton.SetBinding(RadioButton.IsCheckedProperty, nameof(SelectTrainerGamePageViewModel.IsIntervalDescending), BindingMode.TwoWay);
         intervalDirectionLayout.Children.Add(intervalDescendingRadioButton);
 
-        var intervalAscendingAndDescendingRadioButton = new RadioButton();
+        var intervalAscendingAndDescendingRadioButton = new RadioButton { Content = "Ascending and descending" };
         var intervalAscendingAndDescendingTap = new TapGestureRecognizer();
         intervalAscendingAndDescendingTap.SetBinding(TapGestureRecognizer.CommandProperty, nameof(SelectTrainerGamePageViewModel.SelectIntervalAscendingAndDescendingCommand));
         intervalAscendingAndDescendingRadioButton.GestureRecognizers.Add(intervalAscendingAndDescendingTap);
@@ -45,10 +45,10 @@ public partial class SelectTrainerGamePage : BasePage
         // Span must be at least 1, so MaxNoteNameNumberOfOptions has to resolve to a positive
         // count before this layout is used.
         notesItemsLayout.SetBinding(GridItemsLayout.SpanProperty, nameof(SelectTrainerGamePageViewModel.MaxNoteNameNumberOfOptions));
-        var notesCollectionView = new CollectionView { ItemsLayout = notesItemsLayout };
+        var notesCollectionView = new CollectionView { ItemsLayout = notesItemsLayout, ItemTemplate = OptionTemplate(nameof(SelectTrainerGamePageViewModel.SelectNoteCommand)) };
         notesCollectionView.SetBinding(ItemsView.ItemsSourceProperty, nameof(SelectTrainerGamePageViewModel.NoteOptions), BindingMode.TwoWay);
         notesLayout.Children.Add(notesCollectionView);
-        var resetNotesButton = new Button();
+        var resetNotesButton = new Button { Text = "Reset notes" };
         resetNotesButton.SetBinding(Button.CommandProperty, nameof(SelectTrainerGamePageViewModel.ResetNoteSelectionCommand));
         notesLayout.Children.Add(resetNotesButton);
         layout.Children.Add(notesLayout);
@@ -75,20 +75,20 @@ public partial class SelectTrainerGamePage : BasePage
         var intervalsItemsLayout = new GridItemsLayout(ItemsLayoutOrientation.Vertical);
         // Same rule as the notes grid: MaxIntervalsNameNumberOfOptions must stay at or above 1.
         intervalsItemsLayout.SetBinding(GridItemsLayout.SpanProperty, nameof(SelectTrainerGamePageViewModel.MaxIntervalsNameNumberOfOptions));
-        var intervalsCollectionView = new CollectionView { ItemsLayout = intervalsItemsLayout };
+        var intervalsCollectionView = new CollectionView { ItemsLayout = intervalsItemsLayout, ItemTemplate = OptionTemplate(nameof(SelectTrainerGamePageViewModel.SelectIntervalCommand)) };
         intervalsCollectionView.SetBinding(ItemsView.ItemsSourceProperty, nameof(SelectTrainerGamePageViewModel.IntervalsOptions), BindingMode.TwoWay);
         intervalsLayout.Children.Add(intervalsCollectionView);
-        var resetIntervalsButton = new Button();
+        var resetIntervalsButton = new Button { Text = "Reset intervals" };
         resetIntervalsButton.SetBinding(Button.CommandProperty, nameof(SelectTrainerGamePageViewModel.ResetIntervalSelectionCommand));
         intervalsLayout.Children.Add(resetIntervalsButton);
         layout.Children.Add(intervalsLayout);
 
         var intervalsExclusiveByOffsetLayout = new VerticalStackLayout();
         intervalsExclusiveByOffsetLayout.SetBinding(VisualElement.IsVisibleProperty, nameof(SelectTrainerGamePageViewModel.GameHasIntervalsExclusiveByOffsetSelection));
-        var majorScaleButton = new Button();
+        var majorScaleButton = new Button { Text = "Major" };
         majorScaleButton.SetBinding(Button.CommandProperty, nameof(SelectTrainerGamePageViewModel.SelectMajorScaleIntervalsExclusiveByOffsetCommand));
         intervalsExclusiveByOffsetLayout.Children.Add(majorScaleButton);
-        var minorScaleButton = new Button();
+        var minorScaleButton = new Button { Text = "Minor" };
         minorScaleButton.SetBinding(Button.CommandProperty, nameof(SelectTrainerGamePageViewModel.SelectMinorScaleIntervalsExclusiveByOffsetCommand));
         intervalsExclusiveByOffsetLayout.Children.Add(minorScaleButton);
         var melodyScaleButton = new Button();
@@ -98,7 +98,7 @@ public partial class SelectTrainerGamePage : BasePage
         var intervalsExclusiveByOffsetItemsLayout = new GridItemsLayout(ItemsLayoutOrientation.Vertical);
         // Same rule: MaxIntervalsExclusiveByOffsetOptions must stay at or above 1.
         intervalsExclusiveByOffsetItemsLayout.SetBinding(GridItemsLayout.SpanProperty, nameof(SelectTrainerGamePageViewModel.MaxIntervalsExclusiveByOffsetOptions));
-        var intervalsExclusiveByOffsetCollectionView = new CollectionView { ItemsLayout = intervalsExclusiveByOffsetItemsLayout };
+        var intervalsExclusiveByOffsetCollectionView = new CollectionView { ItemsLayout = intervalsExclusiveByOffsetItemsLayout, ItemTemplate = OptionTemplate(nameof(SelectTrainerGamePageViewModel.SelectIntervalExclusiveByOffsetCommand)) };
         intervalsExclusiveByOffsetCollectionView.SetBinding(ItemsView.ItemsSourceProperty, nameof(SelectTrainerGamePageViewModel.IntervalsExclusiveByOffsetOptions), BindingMode.TwoWay);
         intervalsExclusiveByOffsetLayout.Children.Add(intervalsExclusiveByOffsetCollectionView);
         layout.Children.Add(intervalsExclusiveByOffsetLayout);
