@@ -42,10 +42,10 @@ public class TuningTests
         var edit = app.ViewModel<AddOrEditTuningPageViewModel>();
         edit.SelectNoteCommand.Execute(edit.StringNotes.First());
         var notes = await Popup<SelectNotePopupViewModel>();
-        notes.SelectNoteCommand.Execute(notes.Notes.First(x => x.NoteWithEnharmonic.Note == NoteOffset.D && x.NoteWithEnharmonic.Enharmonic == 0));
+        notes.SelectNoteCommand.Execute(notes.Notes.First(x => x.NoteWithEnharmonic.Note == PureNote.D && x.NoteWithEnharmonic.Enharmonic == 0));
         await app.WaitUntil(() => app.TopPopup == null);
         edit.AcceptCommand.Execute(null);
-        await app.WaitUntil(() => app.CurrentPage is SelectTuningPage && Row(x => x.Name == "Seven")?.StringNotes.Last().Note == NoteOffset.D);
+        await app.WaitUntil(() => app.CurrentPage is SelectTuningPage && Row(x => x.Name == "Seven")?.StringNotes.Last().Note == PureNote.D);
 
         // Choose: back on the fretboard with 7 strings.
         var seven = Row(x => x.Name == "Seven");

@@ -92,7 +92,7 @@ public partial class SelectFretboardPalettePage : BasePage
         {
             Spacing = 0
         };
-        content.SetDynamicResource(Layout.PaddingProperty, "SafeAreaMargin");
+        content.SetDynamicResource(Microsoft.Maui.Controls.Layout.PaddingProperty, "SafeAreaMargin");
 
         var customTitle = new Label
         {

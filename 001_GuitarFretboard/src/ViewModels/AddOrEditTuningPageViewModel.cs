@@ -3,6 +3,7 @@ using GuitarFretboard.Miscellaneous;
 using GuitarFretboard.Models;
 using GuitarFretboard.Services;
 using GuitarFretboard.Services.Navigation;
+using NavigationMode = GuitarFretboard.Services.Navigation.NavigationMode;
 
 namespace GuitarFretboard.ViewModels
 {

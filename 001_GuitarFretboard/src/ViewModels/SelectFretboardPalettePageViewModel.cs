@@ -6,6 +6,7 @@ using GuitarFretboard.Models;
 using GuitarFretboard.Resources;
 using GuitarFretboard.Services;
 using GuitarFretboard.Services.Navigation;
+using NavigationMode = GuitarFretboard.Services.Navigation.NavigationMode;
 
 namespace GuitarFretboard.ViewModels;
 
