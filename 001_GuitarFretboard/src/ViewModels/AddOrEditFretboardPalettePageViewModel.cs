@@ -5,7 +5,6 @@ using GuitarFretboard.Miscellaneous;
 using GuitarFretboard.Models;
 using GuitarFretboard.Services;
 using GuitarFretboard.Services.Navigation;
-using NavigationMode = GuitarFretboard.Services.Navigation.NavigationMode;
 using Microsoft.Maui.Graphics;
 using System.Collections.Generic;
 using System.Linq;

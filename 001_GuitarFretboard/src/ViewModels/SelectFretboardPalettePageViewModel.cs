@@ -6,7 +6,6 @@ using GuitarFretboard.Models;
 using GuitarFretboard.Resources;
 using GuitarFretboard.Services;
 using GuitarFretboard.Services.Navigation;
-using NavigationMode = GuitarFretboard.Services.Navigation.NavigationMode;
 
 namespace GuitarFretboard.ViewModels;
 

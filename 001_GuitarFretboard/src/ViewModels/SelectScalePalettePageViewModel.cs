@@ -3,7 +3,6 @@ using GuitarFretboard.Miscellaneous;
 using GuitarFretboard.Models;
 using GuitarFretboard.Services;
 using GuitarFretboard.Services.Navigation;
-using NavigationMode = GuitarFretboard.Services.Navigation.NavigationMode;
 using System;
 using System.Collections.Generic;
 using System.Linq;
