@@ -109,6 +109,7 @@ public class FocusAndPatternTests
 
     private static async Task ContextAction(TestApp app, FretboardPageViewModel vm, string patternName, string action)
     {
+        await TestApp.Settle();
         var item = vm.PatternMenuItems.OfType<PatternItem>().Single(x => x.Pattern.Name == patternName);
         var list = await app.RunUntilPopup<ActionListPopup>(vm.OpenPatternContextMenuCommand, item);
         var actions = (ActionListPopupViewModel)list.BindingContext;
