@@ -103,5 +103,14 @@ internal sealed class TestApp
         return (TPopup)TopPopup;
     }
 
+    /// <summary>The layout pass a device makes for the page's fretboard: measured at the screen's height, then arranged.</summary>
+    public Controls.Fretboard.Fretboard LayOutFretboard()
+    {
+        var fretboard = ((IVisualTreeElement)CurrentPage).GetVisualTreeDescendants().OfType<Controls.Fretboard.Fretboard>().Single();
+        var size = ((IView)fretboard).Measure(double.PositiveInfinity, 320);
+        ((IView)fretboard).Arrange(new Rect(Point.Zero, size));
+        return fretboard;
+    }
+
     public T ViewModel<T>() where T : class => (TopPopup?.BindingContext as T) ?? (CurrentPage.BindingContext as T);
 }

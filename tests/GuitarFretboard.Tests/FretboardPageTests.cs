@@ -1,0 +1,125 @@
+using GuitarFretboard.Controls.Fretboard;
+using GuitarFretboard.Extensions;
+using GuitarFretboard.Services.Navigation;
+using GuitarFretboard.Models;
+using GuitarFretboard.Pages;
+using GuitarFretboard.Pages.Popups;
+using GuitarFretboard.Services;
+using GuitarFretboard.ViewModels;
+using GuitarFretboard.ViewModels.Popups;
+using SkiaSharp;
+
+namespace GuitarFretboard.Tests;
+
+/// <summary>The fretboard page: taps, key, favourites, menu, snapshot.</summary>
+public class FretboardPageTests
+{
+    [Fact]
+    public async Task A_tap_through_the_fretboard_control_plays_the_note_and_toggles_its_interval()
+    {
+        var app = await TestApp.StartAsync();
+        var vm = app.ViewModel<FretboardPageViewModel>();
+        var fretboard = app.LayOutFretboard();
+
+        // Editing starts locked: a tap plays the note and changes nothing.
+        await Tap(fretboard, x: 123, y: 270);
+        await app.WaitUntil(() => app.Sounds.Contains("GuitarNote_F2.mp3"));
+        Assert.Equal("Ionian (Major)", vm.SelectedScaleName);
+
+        // Unlocked, F on the low E string's first fret (not in E major) adds its interval.
+        vm.LockEditingCommand.Execute(null);
+        await Tap(fretboard, x: 123, y: 270);
+        await app.WaitUntil(() => app.Sounds.Count(x => x == "GuitarNote_F2.mp3") == 2);
+        await app.WaitUntil(() => vm.SelectedScaleName == "Select scale");
+        Assert.Contains(vm.Markers, x => x.String == 5 && x.Fret == 1 && x.IsVisible);
+        Assert.False(app.Settings.IsEditingLocked);
+    }
+
+    [Fact]
+    public async Task Ghost_notes_show_the_notes_outside_the_scale()
+    {
+        var app = await TestApp.StartAsync();
+        var vm = app.ViewModel<FretboardPageViewModel>();
+        var visible = vm.Markers.Count(x => x.IsVisible);
+
+        vm.ShowGhostNotesCommand.Execute(null);
+
+        Assert.True(app.Settings.IsGhostNotesVisible);
+        Assert.True(vm.Markers.Count(x => x.IsVisible) > visible);
+    }
+
+    [Fact]
+    public async Task Changing_the_key_moves_the_root()
+    {
+        var app = await TestApp.StartAsync();
+        var vm = app.ViewModel<FretboardPageViewModel>();
+
+        var popup = await app.RunUntilPopup<SelectNotePopup>(vm.SelectKeyCommand);
+        var notes = (SelectNotePopupViewModel)popup.BindingContext;
+        notes.SelectNoteCommand.Execute(notes.Notes.First(x => x.NoteWithEnharmonic.Note == PureNote.G && x.NoteWithEnharmonic.Enharmonic == 0));
+        await app.WaitUntil(() => app.TopPopup is null);
+        await TestApp.Settle();
+
+        Assert.Equal(NoteOffset.G, app.Settings.Key.ToOffset());
+        Assert.Equal("G", vm.SelectedRootNoteName);
+    }
+
+    [Fact]
+    public async Task Next_scale_goes_through_the_favourite_scales()
+    {
+        var app = await TestApp.StartAsync();
+        var scales = app.Services.GetRequiredService<IScaleService>();
+        var favorites = app.Services.GetRequiredService<IFavoriteScaleService>();
+        await favorites.Add(new FavoriteScale { ScaleId = (await scales.GetScaleBySystemName("DORIAN")).Id, Order = 0 });
+        await favorites.Add(new FavoriteScale { ScaleId = (await scales.GetScaleBySystemName("BLUES")).Id, Order = 1 });
+        await app.GoBackAsync(new NavigationParameters { { "refreshFavoriteScales", true } });
+        var vm = app.ViewModel<FretboardPageViewModel>();
+
+        vm.NextScaleCommand.Execute(null);
+        await app.WaitUntil(() => vm.SelectedScaleName == "Dorian");
+        await TestApp.Settle();
+        vm.NextScaleCommand.Execute(null);
+        await app.WaitUntil(() => vm.SelectedScaleName == "Blues");
+    }
+
+    [Theory]
+    [InlineData(MenuAction.Settings, typeof(SettingsPage))]
+    [InlineData(MenuAction.Tuning, typeof(SelectTuningPage))]
+    [InlineData(MenuAction.ScalePalette, typeof(SelectScalePalettePage))]
+    [InlineData(MenuAction.FretboardStyle, typeof(SelectFretboardPalettePage))]
+    [InlineData(MenuAction.Trainer, typeof(SelectTrainerGamePage))]
+    internal async Task Each_menu_item_opens_its_page(MenuAction action, Type page)
+    {
+        var app = await TestApp.StartAsync();
+        var vm = app.ViewModel<FretboardPageViewModel>();
+
+        vm.MenuItemSelectedCommand.Execute(vm.MenuItems.Single(x => x.Action == action));
+
+        await app.WaitUntil(() => app.CurrentPage.GetType() == page);
+    }
+
+    [Fact]
+    public async Task A_snapshot_with_a_title_is_saved_to_the_gallery_as_a_png_of_the_fretboard()
+    {
+        var app = await TestApp.StartAsync();
+        var vm = app.ViewModel<FretboardPageViewModel>();
+        var pictures = Path.Combine(Stubs.Device.ExternalStorageDirectory, "Pictures");
+        app.LayOutFretboard();
+
+        var popup = await app.RunUntilPopup<SnapshotPopup>(vm.SnapshotCommand);
+        ((SnapshotPopupViewModel)popup.BindingContext).SaveCommand.Execute(null);
+        await app.WaitUntil(() => Directory.Exists(pictures) && Directory.GetFiles(pictures, "*.png").Length == 1);
+        await TestApp.Settle();
+
+        using var image = SKBitmap.Decode(Directory.GetFiles(pictures, "*.png").Single());
+        Assert.True(image.Width > 1000 && image.Height > 100);
+    }
+
+    private static async Task Tap(Fretboard fretboard, float x, float y)
+    {
+        var density = (float)Microsoft.Maui.Devices.DeviceDisplay.Current.MainDisplayInfo.Density;
+        fretboard.PlatformView.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Down, x * density, y * density));
+        fretboard.PlatformView.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Up, x * density, y * density));
+        await TestApp.Settle();
+    }
+}
