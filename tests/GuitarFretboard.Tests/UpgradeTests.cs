@@ -15,7 +15,12 @@ public class UpgradeTests
     public async Task A_purchase_does_not_go_through_and_the_app_says_so_and_stays_free()
     {
         var app = await TestApp.StartAsync();
-        await app.NavigateAsync("UpgradePopup");
+        await app.NavigateAsync("SelectScalePage");
+        await app.WaitUntil(() => app.ViewModel<SelectScalePageViewModel>().ScalesMenu?.Any() == true);
+        var scales = app.ViewModel<SelectScalePageViewModel>();
+        var harmonicMinor = scales.ScalesMenu.SelectMany(x => x).OfType<ScaleItem>().First(x => x.Scale.SystemName == "HARMONIC MINOR");
+        await app.RunUntilPopup<UpgradePopup>(scales.SelectScaleCommand, harmonicMinor);
+
         app.ViewModel<UpgradePopupViewModel>().AcceptCommand.Execute(null);
         await app.WaitUntil(() => app.CurrentPage is UpgradePage && !app.ViewModel<UpgradePageViewModel>().IsBusy);
 
