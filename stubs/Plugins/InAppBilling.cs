@@ -76,7 +76,12 @@ public class InAppBillingImplementation : IInAppBilling
 	/// <summary>For tests only: back to nothing owned.</summary>
 	public void ClearOwnedPurchasesForTest() => _owned.Clear();
 
-	public Task<bool> ConnectAsync() => Task.FromResult(true);
+	/// <summary>Connecting to the store takes a moment, as on a device, so callers go on after it returns.</summary>
+	public async Task<bool> ConnectAsync()
+	{
+		await Task.Delay(50);
+		return true;
+	}
 
 	public Task DisconnectAsync() => Task.CompletedTask;
 

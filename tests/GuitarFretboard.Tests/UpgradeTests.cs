@@ -99,4 +99,46 @@ public class UpgradeTests
 
         Assert.Contains(((TextSectionsPopupViewModel)updated.TopPopup.BindingContext).TextSections, x => x.Name == "Version 1.0.6");
     }
+
+    [Fact]
+    public async Task The_start_checks_the_stores_purchases_and_grants_what_it_reports()
+    {
+        ((InAppBillingImplementation)CrossInAppBilling.Current).SetOwnedPurchaseForTest(new InAppBillingPurchase
+        {
+            ProductId = "normelin.guitarfretboard.forever",
+            State = PurchaseState.Purchased,
+            TransactionIdentifier = "test",
+            TransactionDateUtc = DateTime.UtcNow,
+            PurchaseToken = "token",
+            IsAcknowledged = true
+        }, ItemType.InAppPurchase);
+        try
+        {
+            var app = await TestApp.StartAsync(untilFretboard: false);
+
+            await app.WaitUntil(() => app.TopPopup is UpgradedPopup);
+            Assert.True(app.Settings.IsPro);
+        }
+        finally
+        {
+            ((InAppBillingImplementation)CrossInAppBilling.Current).ClearOwnedPurchasesForTest();
+        }
+    }
+
+    [Fact]
+    public async Task An_ad_is_requested_for_a_free_user_once_a_day_and_never_for_Pro()
+    {
+        var app = await TestApp.StartAsync();
+        var ads = app.Services.GetRequiredService<Services.IAdService>();
+        app.Settings.LastAdShowedDate = DateTime.Today.AddDays(-1);
+
+        app.Settings.IsPro = true;
+        ads.LoadInterstitial();
+        Assert.False(ads.IsLoading);
+
+        app.Settings.IsPro = false;
+        ads.LoadInterstitial();
+        Assert.True(ads.IsLoading);
+        Assert.False(ads.IsLoaded);
+    }
 }
