@@ -1,15 +1,50 @@
 using System.Diagnostics.CodeAnalysis;
 using GuitarFretboard.Controls;
 using GuitarFretboard.Converters;
+using GuitarFretboard.Models;
 using GuitarFretboard.Resources;
 using GuitarFretboard.ViewModels;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Internals;
 
 namespace GuitarFretboard.Pages;
 
 public partial class NotesTypeSettingsPage : BasePage
 {
+	private NotesTypeSettingsPage notesTypeSettingsRoot;
+
+	public NotesTypeSettingsPage()
+	{
+		// The note templates look the page up by name to reach its view model.
+		var nameScope = new NameScope();
+		NameScope.SetNameScope(this, nameScope);
+		((INameScope)nameScope).RegisterName("notesTypeSettingsRoot", this);
+
+		InitializeComponent();
+	}
+
+	private object LoadNotesTypeTemplate()
+	{
+		var button = new SelectableTextButton();
+		button.SetBinding(SelectableTextButton.CommandProperty, new Binding("BindingContext.SelectNotesTypeCommand", source: this));
+		button.SetBinding(SelectableTextButton.CommandParameterProperty, ".");
+		button.SetBinding(SelectableContentView.IsSelectedProperty, nameof(NotesTypeSelectable.IsSelected));
+		button.SetBinding(SelectableTextButton.TextProperty, new Binding(nameof(NotesTypeSelectable.Type), converter: (IValueConverter)GetStaticResource("EnumToDescriptionStringConverter")));
+		return button;
+	}
+
+	/// <summary>
+	/// One column per pitch class, holding its spellings.
+	/// </summary>
+	private object LoadNoteNameOptionsTemplate()
+	{
+		var column = new VerticalStackLayout { Spacing = 3D };
+		column.SetBinding(BindableLayout.ItemsSourceProperty, ".");
+		BindableLayout.SetItemTemplate(column, CreateNoteNameTemplate());
+		return column;
+	}
+
 	/// <summary>
 	/// Builds the page in code; resources must be assigned before GetStaticResource lookups below.
 	/// </summary>

@@ -32,6 +32,10 @@ namespace GuitarFretboard.Services
         /// </summary>
         public async Task Initialize()
         {
+            // A second call (after a restore) reopens the file, so the old connection is closed first.
+            if (Connection != null)
+                await Connection.CloseAsync();
+
             // Connection stays null until this runs, so every service that uses Connection
             // requires Initialize to have completed first.
             Connection = new SQLiteAsyncConnection(DatabasePath, storeDateTimeAsTicks: true);

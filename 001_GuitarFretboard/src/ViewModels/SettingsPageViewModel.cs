@@ -23,6 +23,9 @@ namespace GuitarFretboard.ViewModels
         private readonly ITuningService _tuningService;
         private readonly IFretboardPaletteService _fretboardPaletteService;
         private readonly IFocusSelectionService _focusSelectionService;
+        private readonly IScalePaletteService _scalePaletteService;
+        private readonly IFavoriteScaleService _favoriteScaleService;
+        private readonly IDatabaseService _databaseService;
 
         private int _numberOfFrets;
         private int _initialNumberOfFrets;
@@ -55,7 +58,10 @@ namespace GuitarFretboard.ViewModels
             IScaleService scaleService,
             ITuningService tuningService,
             IFretboardPaletteService fretboardPaletteService,
-            IFocusSelectionService focusSelectionService)
+            IFocusSelectionService focusSelectionService,
+            IScalePaletteService scalePaletteService,
+            IFavoriteScaleService favoriteScaleService,
+            IDatabaseService databaseService)
             : base(navigationService, telemetryService)
         {
             _settingsService = settingsService;
@@ -66,6 +72,9 @@ namespace GuitarFretboard.ViewModels
             _tuningService = tuningService;
             _fretboardPaletteService = fretboardPaletteService;
             _focusSelectionService = focusSelectionService;
+            _scalePaletteService = scalePaletteService;
+            _favoriteScaleService = favoriteScaleService;
+            _databaseService = databaseService;
 
             // initialize settings
             _numberOfFrets = _settingsService.NumberOfFrets;
@@ -446,10 +455,14 @@ namespace GuitarFretboard.ViewModels
 
                     if (successful)
                     {
+                        // reopen the database so the restored file is read
+                        await _databaseService.Initialize();
+
                         // clean cache for all resources which might have been changed
                         _scaleService.ClearCache();
                         _tuningService.ClearCache();
-                        _scaleService.ClearCache();
+                        _scalePaletteService.ClearCache();
+                        _favoriteScaleService.ClearCache();
                         _fretboardPaletteService.ClearCache();
                         _focusSelectionService.ClearCache();
 

@@ -162,6 +162,7 @@ class MetronomePopupViewModel : BaseViewModel, IAppLifecycleAware
             _metronomeService.Bpm = _bpm;
             _metronomeService.BeepSound = _metronomeBeepSoundType;
             _metronomeService.BeatSubdivision = _metronomeBeatSubdivisionType;
+            _metronomeService.NumberOfBeats = _numberOfBeats;
             ApplyBeatsAccents();
         }
     }

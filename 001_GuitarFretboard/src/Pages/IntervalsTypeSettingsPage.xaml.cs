@@ -1,0 +1,9 @@
+namespace GuitarFretboard.Pages;
+
+public partial class IntervalsTypeSettingsPage : BasePage
+{
+    public IntervalsTypeSettingsPage()
+    {
+        InitializeComponent();
+    }
+}

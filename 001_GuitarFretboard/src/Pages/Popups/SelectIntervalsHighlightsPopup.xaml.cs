@@ -1,0 +1,9 @@
+namespace GuitarFretboard.Pages.Popups;
+
+public partial class SelectIntervalsHighlightsPopup : BasePopup
+{
+    public SelectIntervalsHighlightsPopup()
+    {
+        InitializeComponent();
+    }
+}
