@@ -8,12 +8,14 @@ using GuitarFretboard.Services.Navigation;
 namespace GuitarFretboard.Tests;
 
 /// <summary>
-/// Starts the app as Android does (MainApplication, then MainActivity) on the device stand-ins, in one data
-/// folder per test run that each start empties first, and waits until the fretboard page is on top.
+/// Starts the app as Android does (MainApplication, then MainActivity) on the device stand-ins, in a new data
+/// folder, and waits until the fretboard page is on top.
 /// </summary>
 internal sealed class TestApp
 {
-    private static readonly string DataDirectory = Path.Combine(Path.GetTempPath(), $"guitarfretboard-tests-{Environment.ProcessId}");
+    private static readonly string TestRunDirectory = Path.Combine(Path.GetTempPath(), $"guitarfretboard-tests-{Environment.ProcessId}");
+    private static int _starts;
+    private static string _dataDirectory;
     private static readonly SemaphoreSlim OneAppAtATime = new(1, 1);
 
     public IServiceProvider Services { get; private init; }
@@ -43,12 +45,13 @@ internal sealed class TestApp
         {
             // The app's continuations run on the pool, as they do on the device, not on the test runner's context.
             SynchronizationContext.SetSynchronizationContext(null);
-            // The previous start's database connection is closed before its file goes.
-            SQLite.SQLiteAsyncConnection.ResetPool();
-            if (!keepData && Directory.Exists(DataDirectory))
-                Directory.Delete(DataDirectory, true);
+            // A new device folder each start (the previous one's leftover work keeps to its own); keepData starts again on the last.
+            if (!keepData || _dataDirectory is null)
+                _dataDirectory = Path.Combine(TestRunDirectory, (++_starts).ToString());
 
-            Stubs.Device.Install(DataDirectory, appVersion);
+            Stubs.Device.Install(_dataDirectory, appVersion);
+            // On a device each start is a new process, which computes the database path anew.
+            DatabaseService.DatabasePath = Path.Combine(Microsoft.Maui.Storage.FileSystem.AppDataDirectory, "database.db");
             lock (SoundPool.Plays)
                 SoundPool.Plays.Clear();
 
