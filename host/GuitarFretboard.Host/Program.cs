@@ -30,6 +30,8 @@ foreach (var element in ((IVisualTreeElement)page).GetVisualTreeDescendants())
 {
     if (element is Label { IsVisible: true } label && !string.IsNullOrWhiteSpace(label.Text))
         Console.WriteLine($"  {label.Text}");
+    else if (element is Button { IsVisible: true } button && !string.IsNullOrWhiteSpace(button.Text))
+        Console.WriteLine($"  [{button.Text}]");
 }
 
 // The fretboard is drawn by its own Skia code on the stand-in canvas, at the size a landscape phone gives it.
