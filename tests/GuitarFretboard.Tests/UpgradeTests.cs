@@ -41,15 +41,7 @@ public class UpgradeTests
         Assert.Equal("You haven't bought Pro version of the app", ((MessagePopupViewModel)message.BindingContext).Message);
         await app.GoBackAsync();
 
-        ((InAppBillingImplementation)CrossInAppBilling.Current).SetOwnedPurchaseForTest(new InAppBillingPurchase
-        {
-            ProductId = "normelin.guitarfretboard.forever",
-            State = PurchaseState.Purchased,
-            TransactionIdentifier = "test",
-            TransactionDateUtc = DateTime.UtcNow,
-            PurchaseToken = "token",
-            IsAcknowledged = true
-        }, ItemType.InAppPurchase);
+        OwnForeverPurchase();
         try
         {
             await app.RunUntilPopup<UpgradedPopup>(app.ViewModel<UpgradePageViewModel>().RestorePurchasesCommand);
@@ -103,15 +95,7 @@ public class UpgradeTests
     [Fact]
     public async Task The_start_checks_the_stores_purchases_and_grants_what_it_reports()
     {
-        ((InAppBillingImplementation)CrossInAppBilling.Current).SetOwnedPurchaseForTest(new InAppBillingPurchase
-        {
-            ProductId = "normelin.guitarfretboard.forever",
-            State = PurchaseState.Purchased,
-            TransactionIdentifier = "test",
-            TransactionDateUtc = DateTime.UtcNow,
-            PurchaseToken = "token",
-            IsAcknowledged = true
-        }, ItemType.InAppPurchase);
+        OwnForeverPurchase();
         try
         {
             var app = await TestApp.StartAsync(untilFretboard: false);
@@ -141,4 +125,16 @@ public class UpgradeTests
         Assert.True(ads.IsLoading);
         Assert.False(ads.IsLoaded);
     }
+
+    /// <summary>Only a test makes the store stand-in report the lifetime purchase as owned.</summary>
+    private static void OwnForeverPurchase() =>
+        ((InAppBillingImplementation)CrossInAppBilling.Current).SetOwnedPurchaseForTest(new InAppBillingPurchase
+        {
+            ProductId = "normelin.guitarfretboard.forever",
+            State = PurchaseState.Purchased,
+            TransactionIdentifier = "test",
+            TransactionDateUtc = DateTime.UtcNow,
+            PurchaseToken = "token",
+            IsAcknowledged = true
+        }, ItemType.InAppPurchase);
 }
