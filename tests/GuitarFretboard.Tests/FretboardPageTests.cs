@@ -82,6 +82,32 @@ public class FretboardPageTests
         await app.WaitUntil(() => vm.SelectedScaleName == "Blues");
     }
 
+    [Fact]
+    public async Task A_swipe_plays_the_selected_pattern_from_its_lowest_note()
+    {
+        var app = await TestApp.StartAsync();
+        var vm = app.ViewModel<FretboardPageViewModel>();
+        vm.OpenPatternMenuCommand.Execute(null);
+        await app.WaitUntil(() => vm.PatternMenuItems.OfType<PatternItem>().Any());
+        vm.SelectPatternCommand.Execute(vm.PatternMenuItems.OfType<PatternItem>().First());
+        await app.WaitUntil(() => vm.IsPatternSelected);
+        app.Settings.IsPlayBySwipeEnabled = true;
+        app.Settings.SwipePlayNotesSequentiallyBpm = 6000;
+        var played = app.Sounds.Count;
+
+        ((IVisualTreeElement)app.CurrentPage).GetVisualTreeDescendants().OfType<Controls.ZoomableScrollView>().Single().NotifySwipeUp();
+        await app.WaitUntil(() => app.Sounds.Count == played + 17);
+
+        var sounds = app.Sounds.Skip(played).ToList();
+        Assert.Equal(sounds.OrderBy(Pitch), sounds);
+    }
+
+    private static int Pitch(string sample)
+    {
+        var note = sample.Split('_')[1].Replace(".mp3", "");
+        return int.Parse(note[^1..]) * 12 + Array.IndexOf(new[] { "C", "CSharp", "D", "DSharp", "E", "F", "FSharp", "G", "GSharp", "A", "ASharp", "B" }, note[..^1]);
+    }
+
     [Theory]
     [InlineData(MenuAction.Settings, typeof(SettingsPage))]
     [InlineData(MenuAction.Tuning, typeof(SelectTuningPage))]

@@ -13,6 +13,8 @@ public partial class FretboardPage : BasePage
         InitializeComponent();
 
         scrollView.ZoomGestureEnded += OnZoomGestureEnded;
+        scrollView.SwipeUp += () => _viewModel?.SwipeUpCommand.Execute(null);
+        scrollView.SwipeDown += () => _viewModel?.SwipeDownCommand.Execute(null);
     }
 
     /// <summary>

@@ -190,6 +190,8 @@ namespace GuitarFretboard.ViewModels
             PatternCommand = new LockAsyncCommand(ExecutePatternCommand);
             NextPatternCommand = new LockAsyncCommand(ExecuteNextPatternCommand);
             PreviousPatternCommand = new LockAsyncCommand(ExecutePreviousPatternCommand);
+            SwipeUpCommand = new LockAsyncCommand(() => ExecuteSwipeCommand(true));
+            SwipeDownCommand = new LockAsyncCommand(() => ExecuteSwipeCommand(false));
             OpenPatternMenuCommand = new LockCommand(ExecuteOpenPatternMenuCommand);
             ClosePatternMenuCommand = new LockCommand(ExecuteClosePatternMenuCommand);
             PatternMenuSettingsCommand = new LockDelayAsyncCommand(ExecutePatternMenuSettingsCommand);
@@ -268,6 +270,8 @@ namespace GuitarFretboard.ViewModels
         public LockAsyncCommand PatternCommand { get; }
         public LockAsyncCommand NextPatternCommand { get; }
         public LockAsyncCommand PreviousPatternCommand { get; }
+        public LockAsyncCommand SwipeUpCommand { get; }
+        public LockAsyncCommand SwipeDownCommand { get; }
         public LockCommand OpenPatternMenuCommand { get; }
         public LockCommand ClosePatternMenuCommand { get; }
         public LockDelayAsyncCommand PatternMenuSettingsCommand { get; }
@@ -1004,6 +1008,31 @@ namespace GuitarFretboard.ViewModels
         private void ExecuteMenuCommand()
         {
             IsMenuOpen = !IsMenuOpen;
+        }
+
+        /// <summary>
+        /// With play by swipe on and a pattern selected, a swipe plays the pattern: up from the lowest note,
+        /// down from the highest; a chord (one note a string) is strummed, other patterns go note by note.
+        /// Otherwise a swipe switches to the next or previous pattern.
+        /// </summary>
+        private async Task ExecuteSwipeCommand(bool up)
+        {
+            if (!_settingsService.IsPlayBySwipeEnabled || _currentPattern == null)
+            {
+                await (up ? ExecuteNextPatternCommand() : ExecutePreviousPatternCommand());
+                return;
+            }
+
+            var notes = _currentPattern
+                .Select(x => _fretboardNotes[x.String][x.Fret])
+                .Select(x => new NoteOffsetWithOctave { Note = x.Note, Octave = x.Octave });
+            var sequence = up
+                ? _swipeUpCurrentPatternNotesCache ??= notes.OrderBy(x => x.Octave * 12 + (int)x.Note).ToList()
+                : _swipeDownCurrentPatternNotesCache ??= notes.OrderByDescending(x => x.Octave * 12 + (int)x.Note).ToList();
+            _isCurrentPatternAChordCache ??= _currentPattern.GroupBy(x => x.String).All(x => x.Count() == 1);
+
+            var bpm = _isCurrentPatternAChordCache == true ? _settingsService.SwipeChordStrumBpm : _settingsService.SwipePlayNotesSequentiallyBpm;
+            _noteTrackPlayerService.PlaySequentually(sequence, 60000 / bpm);
         }
 
         private async Task ExecuteUpgradeCommand()
