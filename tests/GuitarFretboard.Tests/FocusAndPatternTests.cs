@@ -44,13 +44,7 @@ public class FocusAndPatternTests
         var app = await TestApp.StartAsync();
         var vm = app.ViewModel<FretboardPageViewModel>();
         var patterns = app.Services.GetRequiredService<IFretboardPatternService>();
-        vm.OpenPatternMenuCommand.Execute(null);
-        await app.WaitUntil(() => vm.PatternMenuItems.OfType<AddPatternGroupItem>().Any());
-
-        var entry = await app.RunUntilPopup<EntryPopup>(vm.AddPatternGroupCommand, vm.PatternMenuItems.OfType<AddPatternGroupItem>().Single());
-        ((EntryPopupViewModel)entry.BindingContext).Text = "Mine";
-        ((EntryPopupViewModel)entry.BindingContext).AcceptCommand.Execute(null);
-        await app.WaitUntil(() => vm.PatternMenuItems.OfType<AddPatternItem>().Any(x => x.Group.Name == "Mine"));
+        await AddGroup(app, vm, "Mine");
 
         // Add: the open high E, which is in the scale, then a name.
         vm.AddPatternCommand.Execute(vm.PatternMenuItems.OfType<AddPatternItem>().Single(x => x.Group.Name == "Mine"));
@@ -88,14 +82,35 @@ public class FocusAndPatternTests
     {
         var app = await TestApp.StartAsync();
         var vm = app.ViewModel<FretboardPageViewModel>();
-        vm.OpenPatternMenuCommand.Execute(null);
-        await app.WaitUntil(() => vm.PatternMenuItems.OfType<AddPatternGroupItem>().Any());
-        var entry = await app.RunUntilPopup<EntryPopup>(vm.AddPatternGroupCommand, vm.PatternMenuItems.OfType<AddPatternGroupItem>().Single());
-        ((EntryPopupViewModel)entry.BindingContext).Text = "Mine";
-        ((EntryPopupViewModel)entry.BindingContext).AcceptCommand.Execute(null);
-        await app.WaitUntil(() => vm.PatternMenuItems.OfType<PatternGroupHeader>().Any(x => x.Group.Name == "Mine"));
+        await AddGroup(app, vm, "Mine");
 
         await app.RunUntilPopup<UpgradePopup>(vm.AddPatternGroupCommand, vm.PatternMenuItems.OfType<AddPatternGroupItem>().Single());
+    }
+
+    [Fact]
+    public async Task With_custom_groups_on_top_a_new_group_joins_them_above_the_system_ones()
+    {
+        var app = await TestApp.StartAsync();
+        var vm = app.ViewModel<FretboardPageViewModel>();
+        app.Settings.IsPro = true;
+        app.Settings.IsCustomPatternGroupOnTop = true;
+        await AddGroup(app, vm, "Mine");
+        await app.GoBackAsync(new Services.Navigation.NavigationParameters { { "isCustomPatternGroupOnTopChanged", true } });
+
+        await AddGroup(app, vm, "Second");
+
+        Assert.Equal(["Mine", "Second", "Positions"], vm.PatternMenuItems.OfType<PatternGroupHeader>().Select(x => x.Group.Name));
+    }
+
+    private static async Task AddGroup(TestApp app, FretboardPageViewModel vm, string name)
+    {
+        vm.OpenPatternMenuCommand.Execute(null);
+        await app.WaitUntil(() => vm.PatternMenuItems?.OfType<AddPatternGroupItem>().Any() == true);
+        var entry = await app.RunUntilPopup<EntryPopup>(vm.AddPatternGroupCommand, vm.PatternMenuItems.OfType<AddPatternGroupItem>().Single());
+        ((EntryPopupViewModel)entry.BindingContext).Text = name;
+        ((EntryPopupViewModel)entry.BindingContext).AcceptCommand.Execute(null);
+        await app.WaitUntil(() => vm.PatternMenuItems.OfType<PatternGroupHeader>().Any(x => x.Group.Name == name));
+        await TestApp.Settle();
     }
 
     private static async Task SaveAs(TestApp app, FretboardPageViewModel vm, string name)

@@ -443,6 +443,9 @@ partial class FretboardPageViewModel : BaseViewModel, IAppLifecycleAware
             case FocusSelectionTool.Fret:
                 FocusInstructionMessage = "Select frets you want to focus on";
                 break;
+            case FocusSelectionTool.String:
+                FocusInstructionMessage = "Select strings you want to focus on";
+                break;
         }
         _telemetryService.TrackProperty("FocusSelectionTool", focusSelectionTool.ToString());
     }

@@ -373,10 +373,11 @@ namespace GuitarFretboard.ViewModels
             await _fretboardPatternService.AddGroup(groupToAdd);
             var groupHeader = new PatternGroupHeader { Group = groupToAdd };
 
-            // Inserting at Count - 1 keeps the menu's last item at the end. The second insert
-            // places the group's add item right after its header.
-            PatternMenuItems.Insert(PatternMenuItems.Count - 1, groupHeader);
-            PatternMenuItems.Insert(PatternMenuItems.Count - 1, new AddPatternItem { Group = groupToAdd });
+            // The new group goes just above the add-group item, which is not last when custom groups
+            // are on top. The second insert places the group's add item right after its header.
+            var addGroupIndex = PatternMenuItems.IndexOf(item);
+            PatternMenuItems.Insert(addGroupIndex, groupHeader);
+            PatternMenuItems.Insert(addGroupIndex + 1, new AddPatternItem { Group = groupToAdd });
             _telemetryService.TrackAction("PatternGroupAdded");
         }
 
