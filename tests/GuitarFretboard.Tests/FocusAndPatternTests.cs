@@ -102,6 +102,27 @@ public class FocusAndPatternTests
         Assert.Equal(["Mine", "Second", "Positions"], vm.PatternMenuItems.OfType<PatternGroupHeader>().Select(x => x.Group.Name));
     }
 
+    [Fact]
+    public async Task Turning_off_the_muted_string_indicator_in_the_pattern_settings_clears_the_crosses()
+    {
+        var app = await TestApp.StartAsync();
+        var vm = app.ViewModel<FretboardPageViewModel>();
+        await AddGroup(app, vm, "Mine");
+        vm.AddPatternCommand.Execute(vm.PatternMenuItems.OfType<AddPatternItem>().Single(x => x.Group.Name == "Mine"));
+        await app.WaitUntil(() => vm.IsAddingPattern);
+        vm.MutedStringIndicatorCommand.Execute(null);
+        vm.FretboardTapCommand.Execute(new FretboardLocation { String = 0, Fret = 0 });
+        await TestApp.Settle();
+        await SaveAs(app, vm, "Open E");
+        Assert.Equal(5, vm.FretboardStrings.Count(x => x.IsMutedCrossVisible));
+
+        var settings = await app.RunUntilPopup<PatternsSettingsPopup>(vm.PatternMenuSettingsCommand);
+        ((PatternsSettingsPopupViewModel)settings.BindingContext).IsMutedStringIndicatorEnabled = false;
+        await app.GoBackAsync();
+
+        Assert.DoesNotContain(vm.FretboardStrings, x => x.IsMutedCrossVisible);
+    }
+
     private static async Task AddGroup(TestApp app, FretboardPageViewModel vm, string name)
     {
         vm.OpenPatternMenuCommand.Execute(null);

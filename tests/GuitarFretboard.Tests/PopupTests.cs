@@ -1,4 +1,7 @@
+using GuitarFretboard.Controls.Fretboard;
 using GuitarFretboard.Models;
+using GuitarFretboard.Pages;
+using GuitarFretboard.Pages.Popups;
 using GuitarFretboard.ViewModels;
 using GuitarFretboard.ViewModels.Popups;
 using Microsoft.Maui.Graphics;
@@ -32,5 +35,59 @@ public class PopupTests
         Assert.Equal(new[] { IntervalOffset.PerfectFifth }, app.Settings.HighlightedIntervals);
         Assert.Equal(Colors.Red.ToArgbHex(), app.Settings.HighlightedIntervalsColor.ToArgbHex());
         Assert.True(fretboard.IsHighlightedIntervals);
+    }
+
+    [Fact]
+    public async Task A_badge_shape_and_colour_set_from_the_scale_information_reach_the_highlighted_chord()
+    {
+        var app = await TestApp.StartAsync();
+        var fretboard = (FretboardPageViewModel)app.CurrentPage.BindingContext;
+        var info = await OpenInformationPage(app, fretboard);
+        info.HighlightChordCommand.Execute(info.ScaleDegreesInfo.ElementAt(1).Chords.First(x => x.Scale.Name == "Minor"));
+        await app.WaitUntil(() => app.CurrentPage is FretboardPage && fretboard.HighlightedChordName != null);
+        info = await OpenInformationPage(app, fretboard);
+
+        var settings = (ScaleChordHighlightSettingsPopupViewModel)(await app.RunUntilPopup<ScaleChordHighlightSettingsPopup>(info.SettingsCommand)).BindingContext;
+        settings.ChangeBadgeShapeCommand.Execute(MarkerBadgeBackgroundType.Square);
+        var picker = (ColorPickerPopupViewModel)(await app.RunUntilPopup<ColorPickerPopup>(settings.ChangeCustomChordHighlightBadgeBackgroundColorCommand)).BindingContext;
+        picker.SelectColorCommand.Execute(Colors.Red);
+        picker.AcceptColorCommand.Execute(null);
+        await app.WaitUntil(() => app.TopPopup is ScaleChordHighlightSettingsPopup);
+        await app.GoBackAsync();
+        info.CloseCommand.Execute(null);
+        await app.WaitUntil(() => app.CurrentPage is FretboardPage);
+        await TestApp.Settle();
+
+        var badges = fretboard.Markers.Where(x => x.IsVisible && x.IsBadgeVisible).ToList();
+        Assert.NotEmpty(badges);
+        Assert.All(badges, x => Assert.Equal(MarkerBadgeBackgroundType.Square, x.BadgeBackground));
+        Assert.All(badges, x => Assert.Equal(Colors.Red.ToArgbHex(), x.BadgeBackgroundColor.ToArgbHex()));
+    }
+
+    [Fact]
+    public async Task Turning_off_correct_note_spelling_names_the_fourth_of_F_major_A_sharp()
+    {
+        var app = await TestApp.StartAsync();
+        var fretboard = (FretboardPageViewModel)app.CurrentPage.BindingContext;
+        var notes = (SelectNotePopupViewModel)(await app.RunUntilPopup<SelectNotePopup>(fretboard.SelectKeyCommand)).BindingContext;
+        notes.SelectNoteCommand.Execute(notes.Notes.First(x => x.NoteWithEnharmonic.Note == PureNote.F && x.NoteWithEnharmonic.Enharmonic == 0));
+        await app.WaitUntil(() => app.TopPopup is null && fretboard.SelectedRootNoteName == "F");
+        await TestApp.Settle();
+        Assert.Contains(fretboard.Markers, x => x.IsVisible && x.Text == "B♭");
+
+        var enharmonics = (EnharmonicsSettingsPopupViewModel)(await app.RunUntilPopup<EnharmonicsSettingsPopup>(fretboard.OpenEnharmonicsSettingsCommand)).BindingContext;
+        enharmonics.IsCorrectNotesEnharmonics = false;
+        await app.GoBackAsync();
+
+        Assert.Contains(fretboard.Markers, x => x.IsVisible && x.Text == "A♯");
+        Assert.DoesNotContain(fretboard.Markers, x => x.IsVisible && x.Text == "B♭");
+    }
+
+    static async Task<InformationPageViewModel> OpenInformationPage(TestApp app, FretboardPageViewModel fretboard)
+    {
+        await TestApp.Settle();
+        fretboard.OpenInformationPageCommand.Execute(null);
+        await app.WaitUntil(() => app.CurrentPage is InformationPage { BindingContext: InformationPageViewModel { IsBusy: false } });
+        return (InformationPageViewModel)app.CurrentPage.BindingContext;
     }
 }
