@@ -42,10 +42,10 @@ public class PopupTests
     {
         var app = await TestApp.StartAsync();
         var fretboard = (FretboardPageViewModel)app.CurrentPage.BindingContext;
-        var info = await OpenInformationPage(app, fretboard);
+        var info = await ScaleTests.OpenInformationPage(app, fretboard);
         info.HighlightChordCommand.Execute(info.ScaleDegreesInfo.ElementAt(1).Chords.First(x => x.Scale.Name == "Minor"));
         await app.WaitUntil(() => app.CurrentPage is FretboardPage && fretboard.HighlightedChordName != null);
-        info = await OpenInformationPage(app, fretboard);
+        info = await ScaleTests.OpenInformationPage(app, fretboard);
 
         var settings = (ScaleChordHighlightSettingsPopupViewModel)(await app.RunUntilPopup<ScaleChordHighlightSettingsPopup>(info.SettingsCommand)).BindingContext;
         settings.ChangeBadgeShapeCommand.Execute(MarkerBadgeBackgroundType.Square);
@@ -81,13 +81,5 @@ public class PopupTests
 
         Assert.Contains(fretboard.Markers, x => x.IsVisible && x.Text == "A♯");
         Assert.DoesNotContain(fretboard.Markers, x => x.IsVisible && x.Text == "B♭");
-    }
-
-    static async Task<InformationPageViewModel> OpenInformationPage(TestApp app, FretboardPageViewModel fretboard)
-    {
-        await TestApp.Settle();
-        fretboard.OpenInformationPageCommand.Execute(null);
-        await app.WaitUntil(() => app.CurrentPage is InformationPage { BindingContext: InformationPageViewModel { IsBusy: false } });
-        return (InformationPageViewModel)app.CurrentPage.BindingContext;
     }
 }

@@ -117,7 +117,7 @@ public class ScaleTests
 		return (FindScalePopupViewModel)app.TopPopup.BindingContext;
 	}
 
-	static async Task<InformationPageViewModel> OpenInformationPage(TestApp app, FretboardPageViewModel fretboard)
+	internal static async Task<InformationPageViewModel> OpenInformationPage(TestApp app, FretboardPageViewModel fretboard)
 	{
 		await Task.Delay(300);
 		fretboard.OpenInformationPageCommand.Execute(null);
