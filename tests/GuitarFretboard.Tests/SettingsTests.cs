@@ -61,6 +61,54 @@ public class SettingsTests
         Assert.Equal(favoritesAtBackup, (await favorites.GetAll()).Count());
     }
 
+    [Fact]
+    public async Task A_notes_type_chosen_in_settings_renames_the_notes_on_the_fretboard()
+    {
+        var app = await TestApp.StartAsync();
+        var fretboard = app.ViewModel<FretboardPageViewModel>();
+        Assert.Equal("E", fretboard.SelectedRootNoteName);
+        await app.NavigateAsync("SettingsPage");
+        var settings = app.ViewModel<SettingsPageViewModel>();
+
+        settings.NotesTypeSettingsCommand.Execute(null);
+        await app.WaitUntil(() => app.CurrentPage is NotesTypeSettingsPage && !app.ViewModel<NotesTypeSettingsPageViewModel>().IsBusy);
+        var notesType = app.ViewModel<NotesTypeSettingsPageViewModel>();
+        notesType.SelectNotesTypeCommand.Execute(notesType.NotesTypes.Single(x => x.Type == NotesType.SolfegeFixedDo));
+        notesType.CloseCommand.Execute(null);
+        await app.WaitUntil(() => app.CurrentPage is SettingsPage);
+        await TestApp.Settle();
+        settings.CloseCommand.Execute(null);
+        await app.WaitUntil(() => app.CurrentPage is FretboardPage);
+        await TestApp.Settle();
+
+        Assert.Equal("Mi", fretboard.SelectedRootNoteName);
+        Assert.Contains(fretboard.Markers, x => x.IsVisible && x.Text == "Mi");
+    }
+
+    [Fact]
+    public async Task A_fret_given_two_dots_in_settings_shows_two_dots_on_the_fretboard()
+    {
+        var app = await TestApp.StartAsync();
+        var fretboard = app.ViewModel<FretboardPageViewModel>();
+        Assert.Contains(7, fretboard.OneDotFrets);
+        await app.NavigateAsync("SettingsPage");
+        var settings = app.ViewModel<SettingsPageViewModel>();
+
+        settings.FretboardDotsSettingsCommand.Execute(null);
+        await app.WaitUntil(() => app.CurrentPage is FretboardDotsSettingsPage && !app.ViewModel<FretboardDotsSettingsPageViewModel>().IsBusy);
+        var dots = app.ViewModel<FretboardDotsSettingsPageViewModel>();
+        dots.TwoDotsFretDotOptionCommand.Execute(dots.FretDotsOptions.Single(x => x.Fret == 7));
+        dots.AcceptCommand.Execute(null);
+        await app.WaitUntil(() => app.CurrentPage is SettingsPage);
+        await TestApp.Settle();
+        settings.CloseCommand.Execute(null);
+        await app.WaitUntil(() => app.CurrentPage is FretboardPage);
+        await TestApp.Settle();
+
+        Assert.DoesNotContain(7, fretboard.OneDotFrets);
+        Assert.Contains(7, fretboard.TwoDotFrets);
+    }
+
     /// <summary>Picks the action on the settings page, answers the document picker with the zip, and closes the message.</summary>
     private static async Task BackupOrRestore(TestApp app, string action, int requestCode, string zip)
     {
