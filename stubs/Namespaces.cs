@@ -1,5 +1,4 @@
 // Stands in for namespaces the app only names in using directives (nothing of them is used).
-namespace Android.Graphics { internal static class NamespaceAnchor { } }
 namespace AndroidX.Core.Content { internal static class NamespaceAnchor { } }
 namespace AndroidX.Core.Graphics { internal static class NamespaceAnchor { } }
 namespace Microsoft.Maui.Controls.Compatibility.Platform.Android { internal static class NamespaceAnchor { } }

@@ -34,6 +34,11 @@ foreach (var element in ((IVisualTreeElement)page).GetVisualTreeDescendants())
         Console.WriteLine($"  [{button.Text}]");
 }
 
+// A popup shows over the page as a child of the activity's decor view, after its content frame.
+var decorView = (Android.Views.ViewGroup)activity.Window.DecorView;
+if (decorView.ChildCount > 1 && decorView.GetChildAt(decorView.ChildCount - 1) is Microsoft.Maui.Platform.ContentViewGroup { CrossPlatformLayout: Page popup })
+    Console.WriteLine($"Popup on top: {popup.GetType().Name}");
+
 // The fretboard is drawn by its own Skia code on the stand-in canvas, at the size a landscape phone gives it.
 var fretboard = ((IVisualTreeElement)page).GetVisualTreeDescendants().OfType<Fretboard>().FirstOrDefault();
 if (fretboard is not null)

@@ -1,4 +1,5 @@
-// Stands in for Microsoft.Maui.MauiAppCompatActivity (android assembly): runs the AddAndroid lifecycle events and creates the window.
+// Stands in for Microsoft.Maui.MauiAppCompatActivity (android assembly): runs the AddAndroid lifecycle events and creates the window,
+// whose handler has the activity as its platform element.
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -23,6 +24,7 @@ public class MauiAppCompatActivity : Activity
 		InvokeLifecycleEvents<AndroidLifecycle.OnCreate>(del => del(this, savedInstanceState));
 		var mauiContext = new MauiContext(IPlatformApplication.Current.Services);
 		MauiWindow = IPlatformApplication.Current.Application.CreateWindow(new ActivationState(mauiContext));
+		MauiWindow.Handler = new StandInWindowHandler(this, mauiContext);
 	}
 
 	protected override void OnResume()

@@ -11,6 +11,38 @@ namespace GuitarFretboard.Tests;
 public class PopupTests
 {
     [Fact]
+    public async Task A_popup_shows_over_the_activity_and_a_touch_outside_its_content_closes_it()
+    {
+        var app = await TestApp.StartAsync();
+        var fretboard = (FretboardPageViewModel)app.CurrentPage.BindingContext;
+
+        foreach (var command in new[] { fretboard.SelectHighlightedIntervalsCommand, fretboard.OpenEnharmonicsSettingsCommand, fretboard.MetronomeCommand })
+        {
+            command.Execute(null);
+            await app.WaitUntil(() => app.TopPopup != null);
+            var popupView = (Android.Views.ViewGroup)app.DecorView.GetChildAt(app.DecorView.ChildCount - 1);
+            var content = popupView.GetChildAt(0);
+
+            TouchPopup(app, content.GetX() + content.Width / 2f, content.GetY() + content.Height / 2f);
+            await TestApp.Settle();
+            Assert.NotNull(app.TopPopup);
+
+            TouchPopup(app, 5, 5);
+            await TestApp.Settle();
+            Assert.Null(app.TopPopup);
+            Assert.Equal(1, app.DecorView.ChildCount);
+        }
+    }
+
+    /// <summary>A finger down and up at (x, y) pixels of the screen, on the popup on top.</summary>
+    internal static void TouchPopup(TestApp app, float x, float y)
+    {
+        var popupView = app.DecorView.GetChildAt(app.DecorView.ChildCount - 1);
+        popupView.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Down, x, y));
+        popupView.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Up, x, y));
+    }
+
+    [Fact]
     public async Task Intervals_and_a_colour_picked_in_the_highlight_popup_reach_the_fretboard()
     {
         var app = await TestApp.StartAsync();
@@ -48,6 +80,9 @@ public class PopupTests
         info = await ScaleTests.OpenInformationPage(app, fretboard);
 
         var settings = (ScaleChordHighlightSettingsPopupViewModel)(await app.RunUntilPopup<ScaleChordHighlightSettingsPopup>(info.SettingsCommand)).BindingContext;
+        TouchPopup(app, 5, 5);
+        await TestApp.Settle();
+        Assert.IsType<ScaleChordHighlightSettingsPopup>(app.TopPopup);
         settings.ChangeBadgeShapeCommand.Execute(MarkerBadgeBackgroundType.Square);
         var picker = (ColorPickerPopupViewModel)(await app.RunUntilPopup<ColorPickerPopup>(settings.ChangeCustomChordHighlightBadgeBackgroundColorCommand)).BindingContext;
         picker.SelectColorCommand.Execute(Colors.Red);

@@ -1,7 +1,6 @@
 using Android.Media;
 using Android.Runtime;
 using GuitarFretboard.Pages;
-using GuitarFretboard.Platforms.Android.Services.Navigation;
 using GuitarFretboard.Services;
 using GuitarFretboard.Services.Navigation;
 
@@ -26,7 +25,11 @@ internal sealed class TestApp
 
     public Page CurrentPage => Window.Page is NavigationPage navigationPage ? navigationPage.CurrentPage : Window.Page;
 
-    public PopupPage TopPopup => ((PopupService)Services.GetRequiredService<IPopupService>()).AttachedPopups(Window).LastOrDefault();
+    /// <summary>The activity's decor view: the popups are its children after the content frame.</summary>
+    public Android.Views.ViewGroup DecorView => (Android.Views.ViewGroup)Activity.Window.DecorView;
+
+    public PopupPage TopPopup => Enumerable.Range(0, DecorView.ChildCount).Select(DecorView.GetChildAt)
+        .Select(x => (x as Microsoft.Maui.Platform.ContentViewGroup)?.CrossPlatformLayout as PopupPage).LastOrDefault(x => x != null);
 
     public List<string> Sounds
     {
