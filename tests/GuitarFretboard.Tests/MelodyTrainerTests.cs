@@ -106,6 +106,11 @@ public class MelodyTrainerTests
             await TestApp.Settle();
         }
 
-        AnswerWrongThenRight(game, (cell, answer) => answer.Direction == Distance(game.Questions[0], cell));
+        // The two buttons, the step up and the same step down, read apart; the one whose arrow points the melody's way is right.
+        var buttons = ((IVisualTreeElement)app.CurrentPage).GetVisualTreeDescendants().OfType<Controls.Button>()
+            .Where(x => x.IsVisible && x.CommandParameter is MelodyTrainerAnswerOption).ToList();
+        Assert.Equal(2, buttons.Select(x => x.Text).Distinct().Count());
+        var arrow = Distance(game.Questions[0], game.Questions[1]) > 0 ? "↑" : "↓";
+        AnswerWrongThenRight(game, (cell, answer) => buttons.Single(x => ((MelodyTrainerAnswerOption)x.CommandParameter).Answer == answer).Text.EndsWith(arrow));
     }
 }
