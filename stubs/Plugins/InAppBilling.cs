@@ -1,4 +1,4 @@
-// Stands in for Plugin.InAppBilling: answers unpaid (nothing owned, a purchase is cancelled); only a test's own call sets a purchase.
+// Stands in for Plugin.InAppBilling: answers unpaid (nothing owned, a purchase fails with billing unavailable); only a test's own call sets a purchase.
 namespace Plugin.InAppBilling;
 
 public enum ItemType

@@ -39,6 +39,16 @@ public class FocusAndPatternTests
     }
 
     [Fact]
+    public async Task The_strings_tool_keeps_its_instruction_on_the_next_start()
+    {
+        var app = await TestApp.StartAsync();
+        app.ViewModel<FretboardPageViewModel>().ChangeFocusSelectionToolCommand.Execute(FocusSelectionTool.String);
+
+        var restarted = await TestApp.StartAsync(keepData: true);
+        Assert.Contains(((IVisualTreeElement)restarted.CurrentPage).GetVisualTreeDescendants().OfType<Label>(), x => x.Text == "Select strings you want to focus on");
+    }
+
+    [Fact]
     public async Task A_pattern_is_added_cloned_renamed_and_removed_in_a_custom_group()
     {
         var app = await TestApp.StartAsync();

@@ -27,7 +27,7 @@ partial class FretboardPageViewModel : BaseViewModel, IAppLifecycleAware
         if (IsFocused && previousRoot != newRoot)
         {
             var transpose = false;
-            // Both NotSet and AlwaysAsk show the prompt. NotSet also asks below for a lasting
+            // Both None and AlwaysAsk show the prompt. None also asks below for a lasting
             // preference.
             if (_settingsService.FocusKeyChangeAction == FocusKeyChangeAction.None
                 || _settingsService.FocusKeyChangeAction == FocusKeyChangeAction.AlwaysAsk)
@@ -52,7 +52,7 @@ partial class FretboardPageViewModel : BaseViewModel, IAppLifecycleAware
                     ? new List<string> { "Always transpose", "Always ask", "Never transpose except this time" }
                     : new List<string> { "Never transpose", "Always ask", "Always transpose except this time" };
                 var action = await _dialogsService.ShowActionList(actionList);
-                // If the list is dismissed, no branch matches and the setting stays NotSet, so
+                // If the list is dismissed, no branch matches and the setting stays None, so
                 // both prompts appear again on the next key change.
                 if (action == "Always transpose" || action == "Always transpose except this time")
                     _settingsService.FocusKeyChangeAction = FocusKeyChangeAction.AlwaysTranspose;

@@ -801,7 +801,7 @@ namespace GuitarFretboard.ViewModels
             IsGhostNotesVisible = _settingsService.IsGhostNotesVisible;
             IsMetronomeEnabled = _metronomeService.IsPlaying;
             FocusSelectionTool = _settingsService.FocusSelectionTool;
-            FocusInstructionMessage = FocusSelectionTool == FocusSelectionTool.Fret ? "Select frets you want to focus on" : "Select notes you want to focus on";
+            FocusInstructionMessage = FocusSelectionTool == FocusSelectionTool.Fret ? "Select frets you want to focus on" : FocusSelectionTool == FocusSelectionTool.String ? "Select strings you want to focus on" : "Select notes you want to focus on";
             // ExecuteAcceptFocusCommand stores either null or a non-empty list.
             IsFocused = _settingsService.FocusedFretLocations != null;
 
