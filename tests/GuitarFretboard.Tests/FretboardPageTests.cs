@@ -7,6 +7,7 @@ using GuitarFretboard.Pages.Popups;
 using GuitarFretboard.Services;
 using GuitarFretboard.ViewModels;
 using GuitarFretboard.ViewModels.Popups;
+using Android.Views;
 using SkiaSharp;
 
 namespace GuitarFretboard.Tests;
@@ -83,7 +84,7 @@ public class FretboardPageTests
     }
 
     [Fact]
-    public async Task A_swipe_plays_the_selected_pattern_from_its_lowest_note()
+    public async Task A_swipe_on_the_fretboard_plays_the_selected_pattern_from_its_lowest_note_or_switches_the_pattern()
     {
         var app = await TestApp.StartAsync();
         var vm = app.ViewModel<FretboardPageViewModel>();
@@ -93,13 +94,58 @@ public class FretboardPageTests
         await app.WaitUntil(() => vm.IsPatternSelected);
         app.Settings.IsPlayBySwipeEnabled = true;
         app.Settings.SwipePlayNotesSequentiallyBpm = 6000;
+        var scrollView = ((IVisualTreeElement)app.CurrentPage).GetVisualTreeDescendants().OfType<Controls.ZoomableScrollView>().Single();
+        ((IView)scrollView).Arrange(new Rect(0, 0, 1000, 320));
+        scrollView.BottomPaddingToIgnoreSwipeStartedOn = 40;
         var played = app.Sounds.Count;
 
-        ((IVisualTreeElement)app.CurrentPage).GetVisualTreeDescendants().OfType<Controls.ZoomableScrollView>().Single().NotifySwipeUp();
-        await app.WaitUntil(() => app.Sounds.Count == played + 17);
+        await Touch(scrollView, MotionEventActions.Down, (0, 100, 600));
+        await Touch(scrollView, MotionEventActions.Up, (0, 100, 200));
+        Assert.Equal(played, app.Sounds.Count);
 
+        await Touch(scrollView, MotionEventActions.Down, (0, 100, 500));
+        await Touch(scrollView, MotionEventActions.Up, (0, 100, 200));
+        await app.WaitUntil(() => app.Sounds.Count == played + 17);
         var sounds = app.Sounds.Skip(played).ToList();
         Assert.Equal(sounds.OrderBy(Pitch), sounds);
+
+        // With play by swipe off, a swipe switches the pattern; here there is no other, and the app says so.
+        app.Settings.IsPlayBySwipeEnabled = false;
+        await Touch(scrollView, MotionEventActions.Down, (0, 100, 500));
+        await Touch(scrollView, MotionEventActions.Up, (0, 100, 200));
+        await app.WaitUntil(() => app.TopPopup is MessagePopup);
+        Assert.StartsWith("There is only one pattern", ((MessagePopupViewModel)app.TopPopup.BindingContext).Message);
+        Assert.Equal(played + 17, app.Sounds.Count);
+    }
+
+    [Fact]
+    public async Task A_pinch_on_the_fretboard_zooms_it_and_reset_zoom_in_the_settings_brings_it_back()
+    {
+        var app = await TestApp.StartAsync();
+        var vm = app.ViewModel<FretboardPageViewModel>();
+        var scrollView = ((IVisualTreeElement)app.CurrentPage).GetVisualTreeDescendants().OfType<Controls.ZoomableScrollView>().Single();
+        var width = app.LayOutFretboard().Width;
+
+        await Touch(scrollView, MotionEventActions.Down, (0, 400, 300));
+        await Touch(scrollView, MotionEventActions.PointerDown, (0, 400, 300), (1, 500, 300));
+        await Touch(scrollView, MotionEventActions.Move, (0, 380, 300), (1, 520, 300));
+        await Touch(scrollView, MotionEventActions.PointerUp, (0, 380, 300), (1, 520, 300));
+        await Touch(scrollView, MotionEventActions.Up, (0, 380, 300));
+        Assert.Equal(width * 1.4, app.LayOutFretboard().Width, 0.5);
+
+        vm.MenuItemSelectedCommand.Execute(vm.MenuItems.Single(x => x.Action == MenuAction.Settings));
+        await app.WaitUntil(() => app.CurrentPage is SettingsPage);
+        app.ViewModel<SettingsPageViewModel>().ResetZoomCommand.Execute(null);
+        await app.WaitUntil(() => app.CurrentPage is FretboardPage);
+        await TestApp.Settle();
+        Assert.Equal(width, app.LayOutFretboard().Width, 0.5);
+    }
+
+    /// <summary>Fingers (id, x, y in pixels) touching the scroll view that holds the fretboard.</summary>
+    private static async Task Touch(Controls.ZoomableScrollView scrollView, MotionEventActions action, params (int, float, float)[] pointers)
+    {
+        ((IPlatformViewHandler)scrollView.Handler).PlatformView.DispatchTouchEvent(new MotionEvent(action, pointers));
+        await TestApp.Settle();
     }
 
     private static int Pitch(string sample)

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace GuitarFretboard.Droid.Renderers
+namespace GuitarFretboard.Handlers
 {
     /// <summary>
     /// Tracks active pointers itself and turns the spread of two or more fingers into a scale
