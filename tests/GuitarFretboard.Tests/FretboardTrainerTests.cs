@@ -6,6 +6,7 @@ using GuitarFretboard.Services;
 using GuitarFretboard.ViewModels;
 using GuitarFretboard.ViewModels.FretboardTrainer;
 using GuitarFretboard.ViewModels.Popups;
+using SkiaSharp;
 
 namespace GuitarFretboard.Tests;
 
@@ -189,6 +190,50 @@ public class FretboardTrainerTests
         var asked = game.Markers.Single(x => x.IsVisible && x.Text == "?");
         var offset = ((int)notes[asked.String][asked.Fret].Note - (int)notes[root.String][root.Fret].Note + 12) % 12;
         await Trainers.AnswerWrongThenRightAsync(app, game.Answers, game.SelectAnswerCommand, x => x.Name == (offset == 4 ? "3" : "5"), () => (game.Wins, game.QuestionNumber));
+    }
+
+    /// <summary>
+    /// In a game of each kind, the drawn fretboard shows the question, the answer (the right name where the game takes
+    /// names, a wrong tap's marker where it takes taps), then the next question or the wrong marker cleared.
+    /// </summary>
+    [Theory]
+    [InlineData(TrainerGameType.IdentifyNote)]
+    [InlineData(TrainerGameType.FindNoteOnFret)]
+    [InlineData(TrainerGameType.FindAllNotes)]
+    public async Task FretboardDrawsTheQuestionAndTheAnswer(TrainerGameType type)
+    {
+        var app = await Trainers.StartGameAsync(type, hub =>
+        {
+            (hub.StartFret, hub.EndFret, hub.MaxAnswerOptions) = (0, 4, 2);
+            Trainers.Choose(hub.NoteOptions, x => x.Name, "C", "G");
+        }, isPro: true);
+        var fretboard = app.LayOutFretboard();
+        byte[] Drawn() => fretboard.LastImage.Encode(SKEncodedImageFormat.Png, 100).ToArray();
+        var drawn = new List<byte[]> { Drawn() };
+        await Trainers.AcceptReadyMessageAsync(app);
+        var game = app.ViewModel<FretboardTrainerBaseViewModel>();
+        var tuning = await app.Services.GetRequiredService<ITuningService>().GetTuning(app.Settings.SelectedTuningId);
+        var notes = app.Services.GetRequiredService<IFretboardService>().GenerateFretboardNotes<FretboardNote>(app.Settings.NumberOfFrets, tuning.StringNotes);
+        drawn.Add(Drawn());
+
+        if (game.IsFindTrainer)
+        {
+            var place = game.FretLocationOverlays.First(x => !x.IsVisible && notes[x.String][x.Fret].Note is not (NoteOffset.C or NoteOffset.G));
+            game.FretboardTapCommand.Execute(new FretboardLocation { String = place.String, Fret = place.Fret });
+        }
+        else
+        {
+            var asked = game.Markers.Single(x => x.IsVisible && x.Text == "?");
+            var name = app.Settings.NotesType.GetNameForNote(notes[asked.String][asked.Fret].Note.ToNoteWithEnharmonic());
+            game.SelectAnswerCommand.Execute(game.Answers.Single(x => x.IsVisible && x.Name == name));
+        }
+        drawn.Add(Drawn());
+        await app.WaitUntil(() => !game.FretboardTapCommand.IsRunning && !game.SelectAnswerCommand.IsRunning);
+        drawn.Add(Drawn());
+
+        // Find all draws nothing for its question (it is told above the board); the others draw theirs.
+        Assert.Equal(type != TrainerGameType.FindAllNotes, !drawn[0].SequenceEqual(drawn[1]));
+        Assert.All(drawn.Skip(1).Zip(drawn.Skip(2)), x => Assert.NotEqual(x.First, x.Second));
     }
 
     [Fact]
