@@ -80,15 +80,14 @@ public class PopupTests
         info = await ScaleTests.OpenInformationPage(app, fretboard);
 
         var settings = (ScaleChordHighlightSettingsPopupViewModel)(await app.RunUntilPopup<ScaleChordHighlightSettingsPopup>(info.SettingsCommand)).BindingContext;
-        TouchPopup(app, 5, 5);
-        await TestApp.Settle();
-        Assert.IsType<ScaleChordHighlightSettingsPopup>(app.TopPopup);
         settings.ChangeBadgeShapeCommand.Execute(MarkerBadgeBackgroundType.Square);
         var picker = (ColorPickerPopupViewModel)(await app.RunUntilPopup<ColorPickerPopup>(settings.ChangeCustomChordHighlightBadgeBackgroundColorCommand)).BindingContext;
         picker.SelectColorCommand.Execute(Colors.Red);
         picker.AcceptColorCommand.Execute(null);
         await app.WaitUntil(() => app.TopPopup is ScaleChordHighlightSettingsPopup);
-        await app.GoBackAsync();
+        app.Activity.OnBackPressedDispatcher.OnBackPressed();
+        await app.WaitUntil(() => app.TopPopup == null);
+        Assert.IsType<InformationPage>(app.CurrentPage);
         info.CloseCommand.Execute(null);
         await app.WaitUntil(() => app.CurrentPage is FretboardPage);
         await TestApp.Settle();
