@@ -208,14 +208,13 @@ namespace GuitarFretboard.Controls
 				}
 
 				Hue = (float)(angle / 360);
-				// Not clamped, so a touch outside the wheel yields saturation above 1; at twice
-				// the radius it is 2.
-				Saturation = (float)(distanceFromCenter / _wheelRadius);
+				// Clamped to 1, so a touch outside the wheel yields full saturation.
+				Saturation = (float)Math.Min(distanceFromCenter / _wheelRadius, 1.0);
 
 				OutputColor = Color.FromHsv(Hue, Saturation, 1f); // Keep value constant at fullest
 
-				// Outside the wheel the cursor is pinned to the rim along the same angle, while
-				// Hue and Saturation keep the unclamped values.
+				// Outside the wheel the cursor is pinned to the rim along the same angle, matching
+				// the clamped Saturation.
 				if (distanceFromCenter > _wheelRadius)
 				{
 					_cursorX = (float)(_wheelCenter.X + _wheelRadius * Math.Cos(angle * Math.PI / 180));
