@@ -164,8 +164,8 @@ internal class TuningNotes : SKCanvasDpView
     {
         base.OnPropertyChanged(propertyName);
         
-        // These properties change only the layout, not the paints, so a new measure pass is
-        // enough.
+        // These properties change only the layout, not the paints. A new measure pass is asked for,
+        // and a repaint too, as the measured size may stay the same.
         if (propertyName == NoteSpacingProperty.PropertyName
             || propertyName == OctaveSpacingProperty.PropertyName
             || propertyName == NotesProperty.PropertyName
@@ -174,6 +174,7 @@ internal class TuningNotes : SKCanvasDpView
             || propertyName == OctaveSpacingProperty.PropertyName)
         {
             InvalidateMeasure();
+            InvalidateSurface();
         }
         else if (propertyName == NoteTextSizeProperty.PropertyName)
         {
@@ -250,8 +251,7 @@ internal class TuningNotes : SKCanvasDpView
             // because it now begins that row.
             if (currentWidth + width > widthConstraint)
             {
-                first = true;
-                currentWidth = width - NoteSpacing;
+                currentWidth = first ? width : width - NoteSpacing;
                 // Height grows only when a row is closed. The last open row is added after the
                 // loop.
                 requiredHeight += rowHeight;
