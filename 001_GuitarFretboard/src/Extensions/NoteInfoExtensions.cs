@@ -168,10 +168,9 @@ namespace GuitarFretboard.Extensions
                 {
                     currentOctave++;
                 }
-                // This returns null as soon as maxNote is reached, even when it is passed on an
-                // earlier step. So a result exactly equal to maxNote also gives null, and any
-                // later result gives null too.
-                if (maxNote is not null && currentNote == maxNote.Note && currentOctave == maxNote.Octave)
+                // This returns null as soon as maxNote is reached with steps still left, since
+                // any later result is past maxNote. A result exactly equal to maxNote is returned.
+                if (maxNote is not null && i < numberOfSemitones - 1 && currentNote == maxNote.Note && currentOctave == maxNote.Octave)
                 {
                     return null;
                 }
@@ -227,9 +226,9 @@ namespace GuitarFretboard.Extensions
                 {
                     currentOctave--;
                 }
-                // Just as with maxNote going forward, reaching minNote on any step gives null,
-                // including when the result equals minNote.
-                if (minNote is not null && currentNote == minNote.Note && currentOctave == minNote.Octave)
+                // Just as with maxNote going forward, reaching minNote with steps still left gives
+                // null, while a result equal to minNote is returned.
+                if (minNote is not null && i < numberOfSemitones - 1 && currentNote == minNote.Note && currentOctave == minNote.Octave)
                 {
                     return null;
                 }
