@@ -51,16 +51,17 @@ namespace GuitarFretboard.Extensions
                 return noteBase;
             }
 
-            // Double and triple accidentals are handled before single ones because, for a single
-            // flat, the suffix depends on the letter.
+            // Double and triple accidentals are handled before single ones; for any flat, the
+            // suffix depends on the letter.
+            var isVowelLetter = note.Note == PureNote.E || note.Note == PureNote.A;
             if(Math.Abs(note.Enharmonic) == 2)
             {
-                return noteBase + (note.Enharmonic >0 ? "isis" : "eses");
+                return noteBase + (note.Enharmonic >0 ? "isis" : (isVowelLetter ? "ses" : "eses"));
             }
 
             if (Math.Abs(note.Enharmonic) == 3)
             {
-                return noteBase + (note.Enharmonic > 0 ? "isisis" : "eseses");
+                return noteBase + (note.Enharmonic > 0 ? "isisis" : (isVowelLetter ? "seses" : "eseses"));
             }
 
             if (note.Enharmonic == 1)
