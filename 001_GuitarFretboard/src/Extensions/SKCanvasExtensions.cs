@@ -131,13 +131,13 @@ namespace GuitarFretboard.Extensions
             path.LineTo(x + inset, y + height / 2);
             path.LineTo(x + inset, y + height - inset - cornerRadius);
 
-            path.ArcTo(cornerRadius, cornerRadius, 0, SKPathArcSize.Small, SKPathDirection.Clockwise, x + inset + cornerRadius, y + height - inset);
+            path.ArcTo(cornerRadius, cornerRadius, 0, SKPathArcSize.Small, SKPathDirection.CounterClockwise, x + inset + cornerRadius, y + height - inset);
             path.LineTo(x + width - inset - cornerRadius, y + height - inset);
-            path.ArcTo(cornerRadius, cornerRadius, 0, SKPathArcSize.Small, SKPathDirection.Clockwise, x + width - inset, y + height - inset - cornerRadius);
+            path.ArcTo(cornerRadius, cornerRadius, 0, SKPathArcSize.Small, SKPathDirection.CounterClockwise, x + width - inset, y + height - inset - cornerRadius);
             path.LineTo(x + width - inset, y + inset + cornerRadius);
-            path.ArcTo(cornerRadius, cornerRadius, 0, SKPathArcSize.Small, SKPathDirection.Clockwise, x + width - inset - cornerRadius, y + inset);
+            path.ArcTo(cornerRadius, cornerRadius, 0, SKPathArcSize.Small, SKPathDirection.CounterClockwise, x + width - inset - cornerRadius, y + inset);
             path.LineTo(x + inset + cornerRadius, y + inset);
-            path.ArcTo(cornerRadius, cornerRadius, 0, SKPathArcSize.Small, SKPathDirection.Clockwise, x + inset, y + inset + cornerRadius);
+            path.ArcTo(cornerRadius, cornerRadius, 0, SKPathArcSize.Small, SKPathDirection.CounterClockwise, x + inset, y + inset + cornerRadius);
             path.LineTo(x + inset, y + height / 2);
             path.LineTo(x, y + height / 2);
             path.LineTo(x, y); // Back to the start
