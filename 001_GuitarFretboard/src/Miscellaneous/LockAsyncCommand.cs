@@ -63,7 +63,7 @@ namespace GuitarFretboard.Miscellaneous
         /// type.
         /// </summary>
         public LockAsyncCommand(Func<T, Task> execute, Func<T, bool>? canExecute, int delayBetweenTap = 0)
-            : base(o => execute((T)o), o => canExecute!((T)o), delayBetweenTap)
+            : base(o => execute((T)o), canExecute == null ? null : o => canExecute((T)o), delayBetweenTap)
         {
         }
     }
