@@ -2,7 +2,6 @@ using GuitarFretboard.Models;
 
 namespace GuitarFretboard.Pages;
 
-[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class NotesTypeSettingsPage : BasePage
 {
     // Item layout for a selectable note with its enharmonic equivalent
