@@ -25,7 +25,7 @@ namespace GuitarFretboard.Pages {
                     label.SetValue(Microsoft.Maui.Controls.Label.VerticalOptionsProperty, Microsoft.Maui.Controls.LayoutOptions.Center);
                     label.SetValue(Microsoft.Maui.Controls.Label.MarginProperty, new Microsoft.Maui.Thickness(3));
                     label.SetBinding(Microsoft.Maui.Controls.Label.TextProperty, new Microsoft.Maui.Controls.Binding("Name"));
-                    label.SetBinding(Microsoft.Maui.Controls.Label.TextColorProperty, new Microsoft.Maui.Controls.Binding("IsSelected",
+                    label.SetBinding(Microsoft.Maui.Controls.VisualElement.IsEnabledProperty, new Microsoft.Maui.Controls.Binding("IsSelected",
                         converter: ((global::Microsoft.Maui.Controls.IValueConverter)this.Resources["InverseBoolConverter"])));
                     label.SetAppThemeColor(Microsoft.Maui.Controls.VisualElement.BackgroundColorProperty, (global::Microsoft.Maui.Graphics.Color)((global::Microsoft.Maui.Controls.Application.Current.Resources["PageBackgroundColor"]) == null ? default(global::Microsoft.Maui.Graphics.Color) : ((global::Microsoft.Maui.Graphics.Color)(global::Microsoft.Maui.Controls.Application.Current.Resources["PageBackgroundColor"]))), (global::Microsoft.Maui.Graphics.Color)((global::Microsoft.Maui.Controls.Application.Current.Resources["PageBackgroundColorDark"]) == null ? default(global::Microsoft.Maui.Graphics.Color) : ((global::Microsoft.Maui.Graphics.Color)(global::Microsoft.Maui.Controls.Application.Current.Resources["PageBackgroundColorDark"]))));
 
