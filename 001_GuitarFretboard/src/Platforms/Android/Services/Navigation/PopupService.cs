@@ -24,7 +24,7 @@ internal class PopupService : IPopupService
         handler.PlatformView.ViewDetachedFromWindow += (s, e) => decorView.Context!.HideKeyboard(decorView);
 
         bool keyboardVisible = false;
-        handler.PlatformView.ViewTreeObserver!.GlobalLayout += (s, e) =>
+        EventHandler onGlobalLayout = (s, e) =>
         {
             var activityRoot = decorView.FindViewById(global::Android.Resource.Id.Content)!;
             var r = new global::Android.Graphics.Rect();
@@ -52,6 +52,8 @@ internal class PopupService : IPopupService
                 }
             }
         };
+        handler.PlatformView.ViewAttachedToWindow += (s, e) => handler.PlatformView.ViewTreeObserver!.GlobalLayout += onGlobalLayout;
+        handler.PlatformView.ViewDetachedFromWindow += (s, e) => handler.PlatformView.ViewTreeObserver!.GlobalLayout -= onGlobalLayout;
 
         handler.PlatformView.Touch += (s, e) =>
         {
