@@ -12,6 +12,7 @@ internal class MetronomeService : IMetronomeService
     private readonly IMetronomeBeepService _metronomeBeepService;
     private HighResolutionTimer _timer;
     private bool _skipPulse = false;
+    private readonly object _indexLock = new object();
     private bool _soundsLoaded;
     private int _bpm = 40;
     private int _numberOfBeats = 1;
@@ -161,13 +162,16 @@ internal class MetronomeService : IMetronomeService
 
         _skipPulse = true;
 
-        // Throws if the type has no entry in the table.
-        _currentBeatSubdivision = _beatsSubdivisions.First(x => x.Type == type);
-        SetTimerInterval(_bpm, _currentBeatSubdivision);
-        // Indices restart because the old subdivision index could be past the end of the new,
-        // shorter array.
-        _beatIndex = 0;
-        _subdivisionIndex = 0;
+        lock (_indexLock)
+        {
+            // Throws if the type has no entry in the table.
+            _currentBeatSubdivision = _beatsSubdivisions.First(x => x.Type == type);
+            SetTimerInterval(_bpm, _currentBeatSubdivision);
+            // Indices restart because the old subdivision index could be past the end of the new,
+            // shorter array.
+            _beatIndex = 0;
+            _subdivisionIndex = 0;
+        }
 
         _skipPulse = false;
     }
@@ -216,12 +220,16 @@ internal class MetronomeService : IMetronomeService
     {
         if (_skipPulse) return;
 
-        // Accent is read before advancing so the played slot is the one the indices pointed at.
-        var accentType = _subdivisionIndex == 0 
-            ? BeatsAccents[_beatIndex] 
-            : _currentBeatSubdivision.Subdivisions[_subdivisionIndex];
+        MetronomeBeatAccentType accentType;
+        lock (_indexLock)
+        {
+            // Accent is read before advancing so the played slot is the one the indices pointed at.
+            accentType = _subdivisionIndex == 0 
+                ? BeatsAccents[_beatIndex] 
+                : _currentBeatSubdivision.Subdivisions[_subdivisionIndex];
 
-        IncrementBeatAndSubdivisionIndices();
+            IncrementBeatAndSubdivisionIndices();
+        }
 
         PlayAccentType(accentType);
     }
