@@ -133,7 +133,7 @@ internal partial class SeedDataService : ISeedDataService
                     "E2 B2 E3 G3 B3 E4"
                         .ToTuning("Cross-note E","CROSS-NOTE E",
                             isPro: true),
-                    "F2 C2 F3 G#3 C4 F4"
+                    "F2 C3 F3 G#3 C4 F4"
                         .ToTuning("Cross-note F","CROSS-NOTE F",
                             isPro: true),
                     "F2 G#2 C3 F3 C4 F4"
@@ -213,7 +213,7 @@ internal partial class SeedDataService : ISeedDataService
                 {
                     "B1 E2 A2 D3 G3 B3 E4"
                         .ToTuning("B Standard","B STANDARD"),
-                    "A#1 D#1 G#2 C#3 F#3 A#3 D#4"
+                    "A#1 D#2 G#2 C#3 F#3 A#3 D#4"
                         .ToTuning("B Flat tuning","B FLAT 7 STRING"),
                     "A1 D2 G2 C3 F3 A3 D4"
                         .ToTuning("A Standard","A STANDARD 7 STRING",
@@ -221,7 +221,7 @@ internal partial class SeedDataService : ISeedDataService
                     "A1 E2 A2 D3 G3 B3 E4"
                         .ToTuning("Drop A","DROP A 7 STRING",
                             isPro: true),
-                    "G1 C2 F2 A#3 D#3 G3 C4"
+                    "G1 C2 F2 A#2 D#3 G3 C4"
                         .ToTuning("G Standard","G STANDARD 7 STRING",
                             isPro: true),
                     "G1 D2 G2 C3 F3 A3 D4"
