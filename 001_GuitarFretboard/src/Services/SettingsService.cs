@@ -1156,12 +1156,30 @@ namespace GuitarFretboard.Services
 
         /// <summary>
         /// Removes every preference in the app's default store, not only the keys listed here.
-        /// In-memory caches are not reset, so cached properties keep returning their old values
-        /// until they are set again.
+        /// In-memory caches are reset too, so cached properties read their defaults again.
         /// </summary>
         public void Clear()
         {
             Preferences.Clear();
+            _keyNoteCache = null;
+            _highlightedIntervalsCache = null;
+            _highlightedIntervalColorCache = null;
+            _focusedFreLocationsCache = null;
+            _customChordNoteHighlightColorCache = null;
+            _customChordHighlightBadgeBorderColorCache = null;
+            _customChordHighlightBadgeBackgroundColorCache = null;
+            _customChordHighlightBadgeTextColorCache = null;
+            _overrideNoteTextColorWhenTriadColorCache = null;
+            _staticNotesCache = null;
+            _staticIntervalsCache = null;
+            _trainerKeyNoteCache = null;
+            _trainerNoteRangeStartCache = null;
+            _trainerNoteRangeEndCache = null;
+            _scaleSearchByIntervalsSelectedIntervalOffsetsCache = null;
+            _scaleSearchByExactIntervalsSelectedIntervalsCache = null;
+            _trainerSelectedIntervalsExclusiveByOffsetCache = null;
+            _scaleSearchByNotesSelectedNoteOffsetsCache = null;
+            _trainerScaleKeyCache = null;
         }
 
         #endregion
