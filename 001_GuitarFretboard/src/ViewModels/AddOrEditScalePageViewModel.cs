@@ -416,6 +416,11 @@ namespace GuitarFretboard.ViewModels
 
             var lastIndex = intervalList.FindLastIndex(IsExtension);
 
+            if (lastIndex != intervalList.Count - 1)
+            {
+                return false;
+            }
+
             // The walk runs from the first extension to the last and stops before the last index,
             // which is known to be an extension. Any non-extension in between means the extensions
             // are not grouped at the end. For [1, 3, 9, 5, 11] that returns false at 5.
