@@ -34,6 +34,8 @@ public class TuningTests
         await Task.Delay(300);
         add.AcceptCommand.Execute(null);
         await app.WaitUntil(() => app.CurrentPage is SelectTuningPage && Row(x => x.Name == "Seven") != null);
+        var saved = Row(x => x.Name == "Seven").StringNotes;
+        Assert.Equal((PureNote.B, 1, PureNote.E, 4), (saved.First().Note, saved.First().Octave, saved.Last().Note, saved.Last().Octave));
 
         // Edit: the highest string becomes D.
         select.OpenContextMenuCommand.Execute(Row(x => x.Name == "Seven"));

@@ -219,12 +219,12 @@ namespace GuitarFretboard.ViewModels
                                     // `number` items. If the action list is dismissed with no
                                     // option, the count still changes but the notes do not.
                                     NumberOfStrings = number;
-                                    if (option == removeLowStringsOption)
+                                    if (option == removeHighStringsOption)
                                     {
                                         // Skip drops entries from the front of the list.
                                         StringNotes = StringNotes.Skip(diff).ToList();
                                     }
-                                    else if (option == removeHighStringsOption)
+                                    else if (option == removeLowStringsOption)
                                     {
                                         StringNotes = StringNotes.Take(NumberOfStrings).ToList();
                                     }
@@ -238,23 +238,23 @@ namespace GuitarFretboard.ViewModels
                                     var currentNotes = StringNotes.ToList();
                                     if (option == addLowStringsOption)
                                     {
-                                        // Inserting at index 0 from the top index down keeps the
-                                        // added notes in the default row's order. For example,
-                                        // going from 4 to 6 strings inserts E2 and then A2 ahead
-                                        // of them, giving E2 A2 ...
+                                        // The list runs high to low, so appending from the top
+                                        // index down puts the lowest note last. For example,
+                                        // going from 4 to 6 strings appends A2 and then E2 below
+                                        // them, giving ... A2 E2.
                                         for (int i = diff - 1; i >= 0; i--)
                                         {
-                                            currentNotes.Insert(0, NoteWithOctaveToNoteWithOctaveWithName(_defaultTunings[number - 1][i]));
+                                            currentNotes.Add(NoteWithOctaveToNoteWithOctaveWithName(_defaultTunings[number - 1][i]));
                                         }
                                     }
                                     else if (option == addHighStringsOption)
                                     {
                                         // NumberOfStrings still holds the old count here, so this
-                                        // appends default notes old..number-1 from the new count's
-                                        // row.
+                                        // inserts default notes old..number-1 from the new count's
+                                        // row at the top, the last one highest.
                                         for (int i = NumberOfStrings; i < number; i++)
                                         {
-                                            currentNotes.Add(NoteWithOctaveToNoteWithOctaveWithName(_defaultTunings[number - 1][i]));
+                                            currentNotes.Insert(0, NoteWithOctaveToNoteWithOctaveWithName(_defaultTunings[number - 1][i]));
                                         }
                                     }
                                     // Also runs when the list is dismissed, so the count changes
@@ -450,7 +450,7 @@ namespace GuitarFretboard.ViewModels
         /// </summary>
         private void SetDefaultTuning(int numberOfStrings)
         {
-            StringNotes = _defaultTunings[numberOfStrings - 1].Select(NoteWithOctaveToNoteWithOctaveWithName).ToList();
+            StringNotes = _defaultTunings[numberOfStrings - 1].Select(NoteWithOctaveToNoteWithOctaveWithName).Reverse().ToList();
             Instrument = _defaultTuningInstruments[numberOfStrings - 1];
         }
 
