@@ -571,9 +571,10 @@ namespace GuitarFretboard.ViewModels
 
                 var headerIndex = patternMenuItems.IndexOf(targetGroupHeader);
 
-                // The drop target's position under its group header, counted from 0. Dropping on
-                // the group's AddPatternItem gives a value past the last pattern.
-                var patternIndex = indexToMoveIn - headerIndex - 1;
+                // The drop target's position under its group header, counted from 0, less one when
+                // the removed source sat before it in the same group. Dropping on the group's
+                // AddPatternItem gives a value past the last pattern.
+                var patternIndex = indexToMoveIn - headerIndex - 1 - (isSameGroup && indexToMoveFrom < indexToMoveIn ? 1 : 0);
 
                 // A past-the-end index appends, which covers drops onto the AddPatternItem at the
                 // end of a group.
