@@ -627,6 +627,8 @@ namespace GuitarFretboard.ViewModels.MelodyTrainer
             QuestionNumber = Questions.Count - 1;
             Wins = Questions.Count(x => x.IsCorrect) - 1;
 
+            _selectedAnswerIndex = null;
+            Questions.ForEach(x => x.IsSelected = false);
             ResultsRevealed = true;
         }
 
