@@ -177,6 +177,7 @@ namespace GuitarFretboard.ViewModels.Popups
                     parameters.TryGetValue<OverrideChordRootNoteColor>("returnBackObject", out var returnObject))
                 {
                     _settingsService.SetOverrideNoteColorChordIntervals(returnObject.SystemName, intervalsObj);
+                    _overrideNoteColorSettingsChanged = true;
 
                     if (intervalsObj.Any())
                     {
