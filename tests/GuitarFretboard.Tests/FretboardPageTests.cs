@@ -179,6 +179,12 @@ public class FretboardPageTests
         app.LayOutFretboard();
 
         var popup = await app.RunUntilPopup<SnapshotPopup>(vm.SnapshotCommand);
+        // A long number typed into FROM is cut to four digits, not parsed whole.
+        var fromEntry = ((IVisualTreeElement)popup).GetVisualTreeDescendants().OfType<Entry>().Single(x => x.Text == app.Settings.SnapshotFromFret.ToString());
+        var fromFret = fromEntry.Text;
+        fromEntry.Text = "12345678901234";
+        Assert.Equal("1234", fromEntry.Text);
+        fromEntry.Text = fromFret;
         ((SnapshotPopupViewModel)popup.BindingContext).SaveCommand.Execute(null);
         await app.WaitUntil(() => Directory.Exists(pictures) && Directory.GetFiles(pictures, "*.png").Length == 1);
         await TestApp.Settle();

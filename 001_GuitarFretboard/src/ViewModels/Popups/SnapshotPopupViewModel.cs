@@ -100,8 +100,13 @@ namespace GuitarFretboard.ViewModels.Popups
             get => _fromFret;
             set
             {
-                // There is no length cap here. The 0 to 24 range is checked only on save.
+                // Input is cut to 4 characters. The 0 to 24 range is checked only on save.
                 _fromFret = value.ToDigitsOnly();
+
+                if (_fromFret.Length > 4)
+                {
+                    _fromFret = _fromFret.Substring(0, 4);
+                }
 
                 if (value.AnyDigit())
                 {
@@ -118,6 +123,11 @@ namespace GuitarFretboard.ViewModels.Popups
             set
             {
                 _toFret = value.ToDigitsOnly(); 
+
+                if (_toFret.Length > 4)
+                {
+                    _toFret = _toFret.Substring(0, 4);
+                }
 
                 if (value.AnyDigit())
                 {
