@@ -932,8 +932,8 @@ namespace GuitarFretboard.ViewModels
                 var favoriteScaleGroupItemIndex = menu.IndexOf(favoriteScaleGroupItem);
                 // Converts a menu index into a position in the group's scale list. For example, if
                 // the group header is at 0 and the drop target is at 4, the scale goes at list
-                // position 3.
-                var insertIndex = indexToMoveIn - favoriteScaleGroupItemIndex - 1;
+                // position 3, or 2 when the scale is moved down from above the target.
+                var insertIndex = indexToMoveIn - favoriteScaleGroupItemIndex - 1 - (indexToMoveFrom < indexToMoveIn ? 1 : 0);
 
                 // The list is already one shorter because the source was removed, so a position
                 // past its end appends instead of inserting.
