@@ -23,7 +23,8 @@ public class StartTests
         first.Settings.NumberOfFrets = 15;
         var firstTuningId = first.Settings.SelectedTuningId;
 
-        var second = await TestApp.StartAsync(keepData: true);
+        // A new build of the same version: the version history still holds one version.
+        var second = await TestApp.StartAsync(keepData: true, appBuild: "2");
 
         Assert.Equal(15, second.Settings.NumberOfFrets);
         Assert.Equal(firstTuningId, second.Settings.SelectedTuningId);

@@ -41,7 +41,7 @@ internal sealed class TestApp
     }
 
     /// <summary>Starts the app; keepData keeps the folder of the previous start, as a second start of the device would.</summary>
-    public static async Task<TestApp> StartAsync(bool keepData = false, string appVersion = "1.0.6", bool untilFretboard = true)
+    public static async Task<TestApp> StartAsync(bool keepData = false, string appVersion = "1.0.6", bool untilFretboard = true, string appBuild = "1")
     {
         await OneAppAtATime.WaitAsync();
         try
@@ -52,7 +52,7 @@ internal sealed class TestApp
             if (!keepData || _dataDirectory is null)
                 _dataDirectory = Path.Combine(TestRunDirectory, (++_starts).ToString());
 
-            Stubs.Device.Install(_dataDirectory, appVersion);
+            Stubs.Device.Install(_dataDirectory, appVersion, appBuild);
             // On a device each start is a new process, which computes the database path anew.
             DatabaseService.DatabasePath = Path.Combine(Microsoft.Maui.Storage.FileSystem.AppDataDirectory, "database.db");
             lock (SoundPool.Plays)

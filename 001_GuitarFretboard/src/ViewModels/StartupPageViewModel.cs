@@ -109,7 +109,7 @@ namespace GuitarFretboard.ViewModels
                 {
                     // PreviousVersion must parse as System.Version, because the constructor throws
                     // on any other format.
-                    Version previousVersion = new Version(VersionTracking.PreviousVersion);
+                    Version previousVersion = new Version(VersionTracking.PreviousVersion ?? VersionTracking.CurrentVersion);
                     // A flag is true only when the previous version already had the latest seed
                     // change. Example: previous 2.4 with the last scales change in 2.5 gives
                     // false, so scales are seeded again; previous 2.5 gives true and the step is
