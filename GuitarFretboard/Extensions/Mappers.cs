@@ -1,3 +1,4 @@
+using GuitarFretboard.Constants;
 using GuitarFretboard.Models;
 using Database = GuitarFretboard.Models.Database;
 using Microsoft.Maui.Graphics;
@@ -258,7 +259,7 @@ static class Mappers
         if (fretboardPalette.StringColors is null)
         {
             var stringColor = Color.FromArgb(fretboardPalette.StringColor);
-            palette.StringColors = IEnumerableExtensions.CreateMany(_ => stringColor, 14);
+            palette.StringColors = IEnumerableExtensions.CreateMany(_ => stringColor, AppConstants.MaxNumberOfStrings);
         }
         else
         {

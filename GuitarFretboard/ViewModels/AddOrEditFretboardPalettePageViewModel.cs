@@ -40,7 +40,7 @@ namespace GuitarFretboard.ViewModels
 		/// ++i returns the index plus one, so with zero-based indexes the choices run from 1 to 14,
 		/// one per string colour setting.
 		/// </summary>
-		private IEnumerable<int> _numberOfStringsOptions = IEnumerableExtensions.CreateMany(i => ++i, 14);
+		private IEnumerable<int> _numberOfStringsOptions = IEnumerableExtensions.CreateMany(i => ++i, AppConstants.MaxNumberOfStrings);
 
 		private int _numberOfStrings;
 		private List<FretboardString> _fretboardStrings;
@@ -501,7 +501,7 @@ namespace GuitarFretboard.ViewModels
 					Name = "Strings color", SystemName = "StringsColor", Colors = IEnumerableExtensions.CreateMany(i => new ColorSetting
 					{
 						Name = $"String {i + 1}", SystemName = $"StringColor{i + 1}"
-					}, 14)
+					}, AppConstants.MaxNumberOfStrings)
 				},
 				new ColorSetting { Name = "Fret color", SystemName = "FretColor" },
 				new ColorSetting { Name = "Fret mask color", SystemName = "FretMarkerColor" },
@@ -582,7 +582,7 @@ namespace GuitarFretboard.ViewModels
 			var groupSetting = (GroupColorSetting)ColorSettings.First(x => x.SystemName == "StringsColor");
 
 			// Always fills all 14 slots, whatever number of strings the preview shows.
-			for (int j = 0; j < 14; j++)
+			for (int j = 0; j < AppConstants.MaxNumberOfStrings; j++)
 			{
 				groupSetting.Colors.ElementAt(j).Color = colors.ElementAt(j);
 			}

@@ -1,3 +1,4 @@
+using GuitarFretboard.Constants;
 using GuitarFretboard.Extensions;
 using GuitarFretboard.Miscellaneous;
 using GuitarFretboard.Models;
@@ -23,7 +24,7 @@ namespace GuitarFretboard.ViewModels
         /// Offers 1 to 14 strings, one entry for each row of _defaultTunings, which is indexed by
         /// count minus one.
         /// </summary>
-        private IEnumerable<int> _numberOfStringsOptions = IEnumerableExtensions.CreateMany(i => i + 1, 14);
+        private IEnumerable<int> _numberOfStringsOptions = IEnumerableExtensions.CreateMany(i => i + 1, AppConstants.MaxNumberOfStrings);
         private IEnumerable<int> _octavesOptions = new List<int> { 0, 1, 2, 3, 4, 5, 6, 7 };
         public IEnumerable<NoteWithOctaveWithName> _stringNotes;
         private Tuning _tuning;

@@ -1,3 +1,4 @@
+using GuitarFretboard.Constants;
 using GuitarFretboard.Miscellaneous;
 using GuitarFretboard.Models;
 using GuitarFretboard.Services;
@@ -127,7 +128,7 @@ namespace GuitarFretboard.ViewModels
 
             // Frets are numbered from 1 to 24 inclusive; fret 0 (the nut) never gets an option
             // row.
-            for (int i = 1; i <= 24; i++)
+            for (int i = 1; i <= AppConstants.MaxNumberOfFrets; i++)
             {
                 var fretDot = new FretDotOptions
                 {

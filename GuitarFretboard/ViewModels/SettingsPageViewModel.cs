@@ -1,3 +1,4 @@
+using GuitarFretboard.Constants;
 using System;
 using System.Threading.Tasks;
 using GuitarFretboard.Extensions;
@@ -129,9 +130,9 @@ namespace GuitarFretboard.ViewModels
 
         public override string ScreenName => "Settings";
 
-        public int MinNumberOfFrets => 12;
+        public int MinNumberOfFrets => AppConstants.MinNumberOfFrets;
 
-        public int MaxNumberOfFrets => 24;
+        public int MaxNumberOfFrets => AppConstants.MaxNumberOfFrets;
 
         public int NumberOfFrets
         {

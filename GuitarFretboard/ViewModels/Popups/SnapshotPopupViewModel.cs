@@ -1,3 +1,4 @@
+using GuitarFretboard.Constants;
 using GuitarFretboard.Extensions;
 using GuitarFretboard.Miscellaneous;
 using GuitarFretboard.Models;
@@ -252,13 +253,13 @@ namespace GuitarFretboard.ViewModels.Popups
                 from = int.Parse(FromFret);
                 to = int.Parse(ToFret);
 
-                if (from < 0 || from > 24)
+                if (from < 0 || from > AppConstants.MaxNumberOfFrets)
                 {
                     await _dialogsService.ShowMessage("Error", "FROM has to be in range from 0 to 24", "OK", true);
                     return;
                 }
 
-                if (to < 0 || to > 24)
+                if (to < 0 || to > AppConstants.MaxNumberOfFrets)
                 {
                     await _dialogsService.ShowMessage("Error", "TO has to be in range from 0 to 24", "OK", true);
                     return;
