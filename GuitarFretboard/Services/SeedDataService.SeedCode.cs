@@ -11,8 +11,6 @@ partial class SeedDataService : ISeedDataService
 {
     public string GenerateSeedCode(IEnumerable<PatternMenuItem> items, string tuningSystemName, string scaleSystemName)
     {
-        const string KeyTemplate = "{key}";
-
         var seedCode = string.Empty;
         // Only group headers contribute. With no headers, the result is an empty string.
         var groups = items.Where(x => x is PatternGroupHeader).Select(x => ((PatternGroupHeader)x).Group).ToList();
