@@ -77,4 +77,18 @@ public class EarTrainerTests
         Assert.Contains(distance, new[] { 4, 7 });
         await AnswerAsync(app, game, IntervalName(app, distance));
     }
+
+    [Fact]
+    public async Task IdentifyIntervalOnARangeNarrowerThanEveryTrainedIntervalAsksNothingAndKeepsRunning()
+    {
+        // C3..D#3 holds no fifth.
+        var (app, game) = await StartAsync(TrainerGameType.IdentifyIntervalEarTraining, 0, hub =>
+        {
+            hub.NoteRangeEndNoteValue.Value = 28;
+            Trainers.Choose(hub.IntervalsOptions, x => x.Name, "5");
+        });
+
+        Assert.Empty(app.Sounds);
+        Assert.DoesNotContain(game.Answers, x => x.IsVisible);
+    }
 }

@@ -498,6 +498,9 @@ abstract class EarTrainerBaseViewModel : BaseViewModel
     async Task AskQuestionWithSoundAndTimer()
     {
         AskQuestion();
+        // A range that no question fits leaves nothing asked: no sound and no timer.
+        if (!IsQuestionAsked())
+            return;
         await PlayQuestionSound();
         // Timing starts after the question sound finishes, so playback time is not counted against
         // the player.

@@ -55,6 +55,8 @@ namespace GuitarFretboard.ViewModels.EarTrainer
         protected override void AskQuestion()
         {
             _currentQuestion = _questionPool.GetNext();
+            if (_currentQuestion == null)
+                return;
 
             // Distractors are dropped if their semitone count (interval semitones plus Enharmonic)
             // equals the question's. No wrong choice can sound the same as the right one. For
@@ -267,10 +269,11 @@ namespace GuitarFretboard.ViewModels.EarTrainer
             public IntervalQuestion GetNext()
             {
                 // Choosing the interval comes first and the root second, so every interval is
-                // equally likely regardless of how many roots it has.
-                var selectedIntervalType = _intervals.GetNextItem();
+                // equally likely regardless of how many roots it has. With no interval fitting the
+                // range, _intervals is never built and there is no question.
+                var selectedIntervalType = _intervals?.GetNextItem();
 
-                return selectedIntervalType.IntervalQuestions.GetNextItem();
+                return selectedIntervalType?.IntervalQuestions.GetNextItem();
             }
         }
 
