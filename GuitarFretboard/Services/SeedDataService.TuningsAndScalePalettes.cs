@@ -239,7 +239,7 @@ internal partial class SeedDataService : ISeedDataService
                 IsSystem = true,
                 Tunings = new List<Tuning>
                 {
-                    "C2 D#2 F#3 A3 C4 D#4"
+                    "C2 D#2 F#2 A2 C3 D#3"
                         .ToTuning("Minor thirds","MINOR THIRDS",
                             isPro: true),
                     "E2 G#2 C3 E3 G#3 C4"

@@ -1,3 +1,4 @@
+using GuitarFretboard.Extensions;
 using GuitarFretboard.Models;
 using GuitarFretboard.Pages;
 using GuitarFretboard.ViewModels;
@@ -17,6 +18,10 @@ public class TuningTests
         Tuning Row(Func<Tuning, bool> match) => select.TuningCategoriesGroups.SelectMany(g => g).SelectMany(c => c).FirstOrDefault(match);
         async Task<T> Popup<T>() where T : class { await app.WaitUntil(() => app.TopPopup?.BindingContext is T); return app.ViewModel<T>(); }
         async Task Answer(string action) => (await Popup<ActionListPopupViewModel>()).SelectActionCommand.Execute(app.ViewModel<ActionListPopupViewModel>().Actions.First(x => (string)x.Action == action));
+
+        // The seeded "Minor thirds" keeps a minor third (4 notes, both ends included) between neighbouring strings.
+        var minorThirds = Row(x => x.Name == "Minor thirds").StringNotes.ToList();
+        Assert.All(minorThirds.Zip(minorThirds.Skip(1)), x => Assert.Equal(4, x.First.NumberOfNotesToIncluded(x.Second)));
 
         // Add: 7 strings with their default notes; the page refuses an empty name.
         select.SelectTuningCommand.Execute(Row(x => x.IsAddButton));
