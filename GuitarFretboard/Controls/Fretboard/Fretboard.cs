@@ -510,6 +510,9 @@ class Fretboard : SKCanvasViewWithBorder
         || propertyName == BarsProperty.PropertyName
         || propertyName == ShowFretNumbersProperty.PropertyName)
         {
+            // Padding is part of both measured sizes, so it asks for a new measure as well.
+            if (propertyName == PaddingProperty.PropertyName)
+                InvalidateMeasure();
             InvalidateSurface();
         }
         else if (propertyName == MaxStringDistanceProperty.PropertyName
